@@ -218,12 +218,12 @@ public class Block : MonoBehaviour
     }
 
     /// <summary>
-    /// Called by BlockBuilder when loading ends; without a text resource the block has no name,
-    /// logo or label.
+    /// Called by BlockBuilder when loading ends; without a destination or its text resource the
+    /// block has no name, logo or label.
     /// </summary>
     public void LoadLogoCallBack()
     {
-        if (_blockBuilder.Destination.TextResource == null) {
+        if (_blockBuilder.Destination == null || _blockBuilder.Destination.TextResource == null) {
             _blockBuilder = null;
             return;
         }

@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using VDMapUtils;
 using SimpleJSON;
+using Map = VDMapUtils.Map;
 
 #region CustomLineVertices class
 
@@ -53,7 +54,7 @@ public class Building : MonoBehaviour
 		private set;
 	}
 
-	public Map RefMap
+	public MapDataJson RefMap
 	{
 		get;
 		private set;
@@ -122,7 +123,7 @@ public class Building : MonoBehaviour
 
 	#region Public Methods
 
-	public Building(ref Map map)
+	public Building(ref MapDataJson map)
 	{
 		RefMap = map;
 	}
@@ -260,7 +261,7 @@ public class Building : MonoBehaviour
 			visibleFloors.Add(floorId);
 
 			// If texture is not loaded yet, load it.
-			if (FloorScripts[floorId].IsTextureLoaded == false)
+			if (FloorScripts[floorId].IsTextureLoaded == Floor.TextureState.Null)
 			{
 				StartCoroutine(FloorScripts[floorId].LoadTexure());
 			}

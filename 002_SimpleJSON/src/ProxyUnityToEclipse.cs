@@ -408,6 +408,33 @@ public class ProxyUnityToEclipse : IMapDataHandler {
     }
 
     /// <summary>
+    /// Gets the wireframes color (r, g, b, a), as the camera orientation is got.
+    /// </summary>
+    /// <returns><c>true</c> if the app gave a color; otherwise, <c>false</c>.</returns>
+    public bool GetWireframesColor(out Color color) {
+        return GetColor("GetWireframesColor", out color);
+    }
+
+    /// <summary>
+    /// Gets the background color of the map (r, g, b, a).
+    /// </summary>
+    /// <returns><c>true</c> if the app gave a color; otherwise, <c>false</c>.</returns>
+    public bool GetUnityBackgroundColor(out Color color) {
+        return GetColor("GetUnityBackgroundColor", out color);
+    }
+
+    private bool GetColor(string methodName, out Color color) {
+        color = Color.clear;
+        float[] values = _androidObj.Call<float[]>(methodName);
+
+        if (values == null || values.Length < 4) {
+            return false;
+        }
+        color = new Color(values[0], values[1], values[2], values[3]);
+        return true;
+    }
+
+    /// <summary>
     /// Gets the important categories identifier.
     /// [1, 3] - Store and Custom Wayfinding Destinations
     /// </summary>

@@ -294,7 +294,7 @@ public class ProxyUnityToIOS : IMapDataHandler {
     /// </summary>
     /// <returns>No return</returns>
     /// <param name="id">Identifier.</param>
-    public void GotoShopInfo(int id) {
+    public void GoToShopInfo(int id) {
         _iosGotoShopInfo(id);
     }
     
@@ -357,6 +357,39 @@ public class ProxyUnityToIOS : IMapDataHandler {
             Logger.DebugLog("Error when trying to parse default camera orientation!");
         }
         return cameraOrientation;
+    }
+
+    public bool GetWireframesColor(out Color color) {
+        return GetNativeColor(_iosGetWireframesColor, out color);
+    }
+
+    public bool GetUnityBackgroundColor(out Color color) {
+        return GetNativeColor(_iosGetUnityBackgroundColor, out color);
+    }
+
+    private delegate IntPtr NativeFloats(ref int size);
+
+    /// <summary>
+    /// Reads a color (r, g, b, a) from the native side, as the camera orientation is read.
+    /// </summary>
+    /// <returns><c>true</c> if the native side gave a color; otherwise, <c>false</c>.</returns>
+    private bool GetNativeColor(NativeFloats native, out Color color) {
+        color = Color.clear;
+        try {
+            int size = 0;
+            IntPtr result = native(ref size);
+
+            if (size >= 4) {
+                float[] values = new float[size];
+                Marshal.Copy(result, values, 0, size);
+                color = new Color(values[0], values[1], values[2], values[3]);
+                return true;
+            }
+        }
+        catch {
+            Logger.DebugLog("Error when trying to get a color!");
+        }
+        return false;
     }
 
     /// <summary>

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 using VDMapUtils;
 using VDMapUtils.Map;
 
@@ -175,6 +176,41 @@ public class ProxyUnityToJavascript : MonoBehaviour, IMapDataHandler {
     /// </summary>
     public void SetCurrentFloor(int id) {
         Application.ExternalCall("OnChangeFloor", id);
+    }
+
+    public void OnChangeFloor(string id) {
+        Application.ExternalCall("OnChangeFloor", id);
+    }
+
+    public Dictionary<int, NodePoint> GetNodePoints() {
+        return new Dictionary<int, NodePoint>();
+    }
+
+    public Dictionary<int, Path> GetPathEdges() {
+        return new Dictionary<int, Path>();
+    }
+
+    public Vector3 GetInitialCameraOrientation() {
+        return Vector3.zero;
+    }
+
+    public bool GetWireframesColor(out Color color) {
+        color = Color.clear;
+        return false;
+    }
+
+    public int[] GetImportantCategoriesId() {
+        return new int[0];
+    }
+
+    public bool GetUnityBackgroundColor(out Color color) {
+        color = Color.clear;
+        return false;
+    }
+
+    public byte[] GetShopInfoButtonTextureRaw() {
+        byte[] texture = null;
+        return texture;
     }
 
     private void DebugLog(string msg) {

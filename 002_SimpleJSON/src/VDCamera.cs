@@ -54,6 +54,10 @@ public class VDCamera : MonoBehaviour
     public Transform SelectedCameraRail;
     public Material WireframeMaterial;
     public static Vector2 Resolution;
+    /// <summary>
+    /// Duration in seconds of the move that frames a floor or the global view.
+    /// </summary>
+    public float OrthographicSizeConst = 2.0f;
 
     //Public properties
     public bool CameraNeedToReachTarget { get; private set; }
@@ -343,7 +347,7 @@ public class VDCamera : MonoBehaviour
     }
      
     // We need to move the camera to the finalPosition given in parameter
-    public void Move(Vector3 target, double time, bool queue)
+    public void Move(Vector3 target, double time, bool queue = false)
     {
         Bounds? nullBounds = null;
 

@@ -5,7 +5,7 @@ using SimpleJSON;
 using UnityEngine;
 using VDMapUtils;
 using VDMapUtils.Map;
-using VDConstants.Constants;
+using static VDConstants.Constants;
 
 namespace VDUtils
 {
@@ -251,8 +251,9 @@ namespace VDUtils
 
                     previousYawAngle = yawAngle;
                     // The leg distance is the difference of the nodes' DistanceToStart values.
-                    // Summed over the path it gives the total, and the last node adds 0.
-                    totalDistance += distance;
+                    // Summed over the path, once for the first language, it gives the total, and
+                    // the last node adds 0.
+                    if (languageId == 0) totalDistance += distance;
 
                     // Sentences are built only when neither the pre-described texts nor the
                     // floor-only summary replace them. Distances and key points are still computed

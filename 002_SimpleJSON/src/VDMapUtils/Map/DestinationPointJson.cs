@@ -1,0 +1,7 @@
+
+namespace VDMapUtils.Map
+{
+    public class DestinationPointJson
+    {
+    }
+}

@@ -1,0 +1,8 @@
+
+namespace VDMapUtils.Map
+{
+    public class FloorLightJson
+    {
+        public Resource TextResource { get; set; }
+    }
+}

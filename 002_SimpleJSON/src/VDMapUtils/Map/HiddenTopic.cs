@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace VDMapUtils.Map
+{
+    public class HiddenTopic
+    {
+        public int Id { get; set; }
+        public Color? Color { get; set; }
+        public Resource TextResource { get; set; }
+    }
+}

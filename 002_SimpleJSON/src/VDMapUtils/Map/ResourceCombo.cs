@@ -1,0 +1,9 @@
+
+namespace VDMapUtils.Map
+{
+    public class ResourceCombo
+    {
+        public string Abbreviation { get; set; }
+        public string Text { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace VDMapUtils.Map
+{
+    public class ShapeIndexes
+    {
+        public List<ShapeId> ActualShapeList { get; set; }
+    }
+}
