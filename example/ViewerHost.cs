@@ -151,13 +151,6 @@ namespace Example
             arrow.layer = nodeLayer;
             Visible(arrow, cube, false);
 
-            GameObject rail = new GameObject("CameraRail");
-            GameObject cameraObject = Child(rail, "Camera3D");
-            Camera camera = cameraObject.AddComponent<Camera>();
-            VDCamera vdCamera = cameraObject.AddComponent<VDCamera>();
-            vdCamera.SelectedCamera = camera;
-            vdCamera.WireframeMaterial = new Material { name = "Wireframe" };
-
             GameObject building = new GameObject("BuildingObject");
             building.AddComponent<Building>().FloorPrefab = floor.transform;
             PathWay pathWay = building.AddComponent<PathWay>();
@@ -176,6 +169,14 @@ namespace Example
             building.AddComponent<SphereCollider>();
             building.AddComponent<FPSCounter>();
             building.AddComponent<PauseHandler>();
+
+            // The building updates before the camera, so the camera's first move is the floor's.
+            GameObject rail = new GameObject("CameraRail");
+            GameObject cameraObject = Child(rail, "Camera3D");
+            Camera camera = cameraObject.AddComponent<Camera>();
+            VDCamera vdCamera = cameraObject.AddComponent<VDCamera>();
+            vdCamera.SelectedCamera = camera;
+            vdCamera.WireframeMaterial = new Material { name = "Wireframe" };
         }
 
         #endregion
