@@ -224,7 +224,7 @@ public static class CustomExtensionMethods
         {
             deserialized[vectorIndex] = BitConverter.ToSingle(data, byteIndex);
         }
-        return new Color(deserialized[0], deserialized[1], deserialized[2]);
+        return new Color(deserialized[0], deserialized[1], deserialized[2], deserialized[3]);
     }
 
     /// <summary>
@@ -243,7 +243,7 @@ public static class CustomExtensionMethods
             {
                 deserialized[vectorIndex] = BitConverter.ToSingle(data, byteIndex);
             }
-            return new Color(deserialized[0], deserialized[1], deserialized[2]);
+            return new Color(deserialized[0], deserialized[1], deserialized[2], deserialized[3]);
         }
         else
             return null;
