@@ -1,11 +1,10 @@
-using UnityEngine;
 
 namespace VDMapUtils.Map
 {
-    public class HiddenTopic
+    /// <summary>
+    /// A topic that is not shown to the user, such as "_grandesEnseignes".
+    /// </summary>
+    public class HiddenTopic : TopicJson
     {
-        public int Id { get; set; }
-        public Color? Color { get; set; }
-        public Resource TextResource { get; set; }
     }
 }
