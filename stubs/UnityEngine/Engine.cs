@@ -118,18 +118,20 @@ namespace UnityEngine
                 b.started = true;
                 Call(b, "Start");
             }
-            foreach (MonoBehaviour b in LiveBehaviours()) if (b.started && Runs(b)) Call(b, "Update");
+            // Those made during this frame start on the next, so the started ones are listed once.
+            List<MonoBehaviour> started = LiveBehaviours().Where(b => b.started).ToList();
+            foreach (MonoBehaviour b in started) if (Runs(b)) Call(b, "Update");
             foreach (Coroutine c in _coroutines.ToList())
             {
                 if (c.startFrame >= FrameCount) continue;
                 if (!Runs(c.owner)) { _coroutines.Remove(c); continue; }
                 Step(c);
             }
-            foreach (MonoBehaviour b in LiveBehaviours())
-                if (b.started && Runs(b) && b.GetComponent<Camera>() != null) Call(b, "OnPostRender");
-            foreach (MonoBehaviour b in LiveBehaviours()) if (b.started && Runs(b)) Call(b, "OnRenderObject");
+            foreach (MonoBehaviour b in started)
+                if (Runs(b) && b.GetComponent<Camera>() != null) Call(b, "OnPostRender");
+            foreach (MonoBehaviour b in started) if (Runs(b)) Call(b, "OnRenderObject");
             GUI.BeginFrame();
-            foreach (MonoBehaviour b in LiveBehaviours()) if (b.started && Runs(b)) Call(b, "OnGUI");
+            foreach (MonoBehaviour b in started) if (Runs(b)) Call(b, "OnGUI");
             foreach (Object obj in _toDestroy.ToList()) Object.DestroyImmediate(obj);
             _toDestroy.Clear();
             List<string> scenes = _scenesToLoad.ToList();
@@ -172,18 +174,27 @@ namespace UnityEngine
             return more;
         }
 
+        private static readonly Dictionary<Type, Dictionary<string, MethodInfo>> _messages = new Dictionary<Type, Dictionary<string, MethodInfo>>();
+
         private static void Call(MonoBehaviour b, string methodName)
         {
-            for (Type t = b.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            Dictionary<string, MethodInfo> methods;
+            if (!_messages.TryGetValue(b.GetType(), out methods)) _messages[b.GetType()] = methods = new Dictionary<string, MethodInfo>();
+            MethodInfo m;
+            if (!methods.TryGetValue(methodName, out m)) methods[methodName] = m = FindMessage(b.GetType(), methodName);
+            if (m == null) return;
+            object result = Invoke(b, m, null);
+            if (result is IEnumerator) StartCoroutine(b, (IEnumerator)result);
+        }
+
+        private static MethodInfo FindMessage(Type type, string methodName)
+        {
+            for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
             {
                 MethodInfo m = t.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-                if (m != null)
-                {
-                    object result = Invoke(b, m, null);
-                    if (result is IEnumerator) StartCoroutine(b, (IEnumerator)result);
-                    return;
-                }
+                if (m != null) return m;
             }
+            return null;
         }
 
         internal static object Invoke(object target, MethodInfo method, object[] args)
