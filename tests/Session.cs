@@ -15,11 +15,18 @@ public sealed class Session
     public ViewerHost Host { get; private set; }
     public List<string> Log { get; } = new List<string>();
 
+    private static Session _current;
+
+    static Session()
+    {
+        Debug.Logged += (line, error) => { Session s = _current; if (s != null) lock (s.Log) s.Log.Add(line); };
+    }
+
     public Session(RuntimePlatform platform = RuntimePlatform.Android, bool testerMode = true)
     {
+        _current = this;
         typeof(ProxyUnityToEclipse).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         RendererSettings.Instance.SetDefaultOptions();
-        Debug.Logged += (line, error) => { lock (Log) Log.Add(line); };
         Host = new ViewerHost(Paths.MapData(), platform);
         Host.App.TesterMode = testerMode;
         Host.Start();
