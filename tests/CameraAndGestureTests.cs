@@ -15,12 +15,13 @@ public class CameraAndGestureTests
         var session = new Session();
         Vector3 before = session.Rail.position;
 
-        Repeat(session, "BuildingObject OnClicEventReceiver ZoomIn", 5);
+        session.Run("BuildingObject OnClicEventReceiver ZoomIn");
         Vector3 step = session.Rail.position - before;
-        Assert.True(step.magnitude > 0.1f && Vector3.Angle(step, session.Camera.transform.forward) < 1f);
+        Assert.True(Vector3.Angle(step, session.Camera.transform.forward) < 1f);
+        Assert.Equal(0.5f, step.magnitude, 2);
 
         // Too low: within 55 of the floor; too high: at the top of the floor's view bounds.
-        Repeat(session, "BuildingObject OnClicEventReceiver ZoomIn", 40);
+        Repeat(session, "BuildingObject OnClicEventReceiver ZoomIn", 44);
         float lowest = session.Rail.position.y;
         Assert.InRange(lowest, 57f, 57.5f);
         Repeat(session, "BuildingObject OnClicEventReceiver ZoomOut", 90);

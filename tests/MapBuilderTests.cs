@@ -58,24 +58,25 @@ public class MapBuilderTests
         Assert.Equal(new Vector2(10, -20), floor.LowerPoint);
         Assert.Equal(new Vector2(-30, 40), floor.UpperPoint);
         Assert.Equal(new Vector3(1, 2.5f, 3), floor.Position);
-        Assert.Equal(new Color(255, 0, 0, 255), floor.Color);
+        Assert.Equal(new Color(1, 0, 0, 1), floor.Color);
         Shape shape = floor.Shapes[8];
-        Assert.Equal(new Color(255, 0, 0, 128), shape.Color);
+        Assert.Equal(new Color(1, 0, 0, 128 / 255f), shape.Color);
         Assert.Equal(4.5f, shape.Height);
         Assert.True(shape.Selectable);
         Assert.Equal(new[] { new Vector2(-1.5f, 2), new Vector2(-3, 4) }, shape.ShapePoints);
         Assert.Equal(new[] { new Vector2(-1, 1), new Vector2(-2, 1) }, shape.TitleBaseline);
         Assert.Null(floor.Shapes[9].TitleBaseline);
         Assert.False(floor.Shapes[9].Selectable);
-        Assert.Equal(new Color(0, 0, 255, 0), floor.Shapes[9].Color);
+        Assert.Equal(new Color(0, 0, 1, 0), floor.Shapes[9].Color);
     }
 
     [Fact]
     public void NodesAndPathEdges()
     {
         var nodes = Builder("[{\"Id\":1,\"Name\":\"a\",\"Floor\":1,\"Position\":{\"X\":4,\"Y\":5,\"Z\":6},\"DestinationReference\":[10,11]}," +
-                            "{\"Id\":2,\"Name\":\"b\",\"Floor\":0,\"Position\":{\"X\":0,\"Y\":0,\"Z\":0}}]").GetNodePoints();
-        var edges = Builder("[{\"Id\":3,\"StartPointId\":1,\"FinishPointId\":2,\"PathDirection\":2,\"AccesibleToDisabledPeople\":true}]").GetPathEdges();
+                            "{\"Id\":2,\"Name\":\"b\",\"Floor\":0,\"Position\":{\"X\":0,\"Y\":0,\"Z\":0},\"SinglePathReference\":11}," +
+                            "{\"Id\":3,\"Name\":\"c\",\"Floor\":0,\"Position\":{\"X\":0,\"Y\":0,\"Z\":0},\"SinglePathReference\":null}]").GetNodePoints();
+        var edges = Builder("[{\"Id\":3,\"StartPointId\":1,\"FinishPointId\":2,\"PathDirection\":2,\"AccesibleToDisabledPeople\":true,\"UsableTillHour\":18,\"UsableFromDay\":null}]").GetPathEdges();
 
         Assert.Equal(new Vector3(-4, 5, 6), nodes[1].Position);
         Assert.Equal(new[] { 10, 11 }, nodes[1].DestinationReference);
@@ -83,12 +84,16 @@ public class MapBuilderTests
         Assert.Equal("a", nodes[1].Name);
         Assert.Null(nodes[1].SinglePathReference);
         Assert.Empty(nodes[2].DestinationReference);
+        Assert.Equal(11, nodes[2].SinglePathReference);
+        Assert.Null(nodes[3].SinglePathReference);
         Path edge = edges[3];
         Assert.Equal(1, edge.StartPointId);
         Assert.Equal(2, edge.FinishPointId);
         Assert.Equal(DirectionOption.FinishToStart, edge.PathDirection);
         Assert.True(edge.AccesibleToDisabledPeople);
         Assert.Null(edge.UsableFromDay);
+        Assert.Null(edge.UsableFromHour);
+        Assert.Equal(18, edge.UsableTillHour);
     }
 
     [Fact]
@@ -100,7 +105,7 @@ public class MapBuilderTests
 
         Assert.Equal(100, topic.Id);
         Assert.Equal("_grandesEnseignes", topic.TextResource.Name);
-        Assert.Equal(new Color(255, 255, 255, 0), topic.Color);
+        Assert.Equal(new Color(1, 1, 1, 0), topic.Color);
         Assert.Equal(3, category.Id);
         Assert.Equal(2, category.Priority);
         Assert.Equal("store fr", category.TextResource.Translations[0].Text);

@@ -5,6 +5,7 @@ using System.Linq;
 using UnityEngine;
 using VDMapUtils;
 using VDMapUtils.Map;
+using VDConstants;
 using VDUtils;
 using Xunit;
 
@@ -47,14 +48,15 @@ public class RouteFindingTests
         _map.Building.PathEdges[id] = new Path { Id = id, StartPointId = start, FinishPointId = finish, PathDirection = direction };
     }
 
+    private List<float> _distances;
+
     private PathwayPoint[] Find(int start, int end, out int[] floors, out List<List<string>> instructions, out float distance)
     {
         int? shapeId;
         List<List<string>> sms;
         int[] shapeIds;
-        List<float> distances;
         int remarkable;
-        return _map.FindPath(start, end, out shapeId, out instructions, out sms, out floors, out shapeIds, out distance, out distances, out remarkable, true, true);
+        return _map.FindPath(start, end, out shapeId, out instructions, out sms, out floors, out shapeIds, out distance, out _distances, out remarkable, true, true);
     }
 
     [Fact]
@@ -140,5 +142,66 @@ public class RouteFindingTests
         Assert.Empty(floors);
         Assert.Empty(instructions);
         Assert.Equal(0f, distance);
+    }
+
+    [Fact]
+    public void ATurnAfterAStraightRunStartsItsOwnDistance()
+    {
+        Node(1, 0, 0, 0, 0, 1);
+        Node(2, 0, 10, 0, 0);
+        Node(3, 0, 20, 0, 0);
+        Node(4, 0, 30, 0, 0);
+        Node(5, 0, 30, 0, 10);
+        Node(6, 0, 30, 0, 20, 2);
+        for (int id = 1; id < 6; id++) Edge(id, id + 1);
+        int[] floors;
+        List<List<string>> instructions;
+        float distance;
+
+        Find(1, 2, out floors, out instructions, out distance);
+
+        Assert.Equal(3, instructions[1].Count);
+        Assert.Equal(new[] { 20f, 20f }, _distances);
+    }
+
+    [Fact]
+    public void ALevelRouteThatRisesSaysGoUp()
+    {
+        _map.Building.NodePoints[1] = new NodePoint { Id = 1, Name = "_level_0", Floor = 0, Position = new Vector3(0, 5, 0), DestinationReference = new List<int> { 1 } };
+        _map.Building.NodePoints[2] = new NodePoint { Id = 2, Name = "_changeLevel", Floor = 1, Position = new Vector3(10, 5, 0), DestinationReference = new List<int>() };
+        _map.Building.NodePoints[3] = new NodePoint { Id = 3, Name = "_level_1", Floor = 1, Position = new Vector3(10, 5, 10), DestinationReference = new List<int> { 2 } };
+        Edge(1, 2);
+        Edge(2, 3);
+        int[] floors;
+        List<List<string>> instructions;
+        float distance;
+
+        Find(1, 2, out floors, out instructions, out distance);
+        Assert.Contains("Montez au first fr. ", instructions[1]);
+
+        _map.Building.NodePoints[1].Name = "_level_2";
+        Find(1, 2, out floors, out instructions, out distance);
+        Assert.Contains("Descendez au first fr. ", instructions[1]);
+    }
+
+    [Fact]
+    public void StringTablesSkipAnUnknownLanguageAndOneWithoutCondensedSentences()
+    {
+        var tables = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Paths.MapData("Itinerary", "itinerary.json"))).AsArray();
+        tables[1].AsObject().Remove("ItineraryCondensed");
+        tables.Insert(0, new System.Text.Json.Nodes.JsonObject { ["LanguageShortName"] = "xx" });
+        VDPathDescriptor.SetItinerary(tables.ToJsonString(), null);
+        Node(1, 0, 0, 0, 0, 1);
+        Node(2, 0, 10, 0, 0, 2);
+        Edge(1, 2);
+        int[] floors;
+        List<List<string>> instructions;
+        float distance;
+
+        Find(1, 2, out floors, out instructions, out distance);
+
+        Assert.Equal(2, instructions.Count);
+        Assert.Equal("Allez tout droit. ", instructions[1][0]);
+        Assert.Equal(1, VDPathDescriptor.LanguagesById[Constants.LanguageIndex.French]);
     }
 }

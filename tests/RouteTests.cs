@@ -34,6 +34,10 @@ public class RouteTests
         Assert.Contains("Vous êtes arrivé à Fleuriste. ", session.Log);
         Vector3 start = GameObject.Find("PathNode_1").transform.position;
         Assert.Equal(start, line.Vertices[0].position);
+        Color NodeColour(GameObject node) { return node.GetComponent<MeshRenderer>().sharedMaterial.GetColor("_MainColor"); }
+        Assert.Equal(Color.green, NodeColour(GameObject.Find("PathNode_1")));
+        Assert.NotEqual(Color.green, NodeColour(GameObject.Find("PathNode_3")));
+        Assert.NotEqual(Color.green, NodeColour(session.Building.GetComponent<PathWay>().PathWayNodePrefab));
         Assert.All(line.Vertices.Skip(1), v => Assert.Equal(line.Vertices[1].position, v.position));
 
         session.Frames(30);
@@ -105,5 +109,15 @@ public class RouteTests
         Vector3 forward = session.Camera.transform.forward;
         Vector3 toStair = GameObject.Find("PathNode_6").transform.position - session.Rail.position;
         Assert.True(Vector3.Angle(forward, toStair) < 25f, "the camera looks at the second remarkable point");
+
+        PathWay pathWay = session.Building.GetComponent<PathWay>();
+        Bounds steps = pathWay.GetPathwayBounds(1, 2).Value;
+        bool Covers(string node) { Vector3 p = GameObject.Find(node).transform.position; return p.x >= steps.min.x && p.x <= steps.max.x && p.z >= steps.min.z && p.z <= steps.max.z; }
+        Assert.True(Covers("PathNode_6"));
+        Assert.False(Covers("PathNode_1"));
+        Assert.Null(pathWay.GetPathwayBounds(5, 6));
+        session.Run("BuildingObject SelectDestination 11,true", "frames 10");
+        Assert.Null(pathWay.GetPathwayBounds(1));
+        Assert.Null(pathWay.GetPathwayBounds(1, 2));
     }
 }

@@ -1,4 +1,7 @@
+using System;
 using System.Linq;
+using System.Reflection;
+using Example;
 using UnityEngine;
 using Xunit;
 
@@ -26,5 +29,62 @@ public class StartTests
         Transform floorOfHit = hit.collider.transform;
         while (floorOfHit.parent != building.transform) floorOfHit = floorOfHit.parent;
         Assert.Equal("Floor_0", floorOfHit.name);
+    }
+
+    [Fact]
+    public void AFloorIsAsLargeAsTheSpanOfItsCorners()
+    {
+        string json = "{\"LowerPoint\":{\"X\":10,\"Y\":5},\"UpperPoint\":{\"X\":30,\"Y\":25},\"Position\":{\"X\":0,\"Y\":0,\"Z\":0}," +
+                      "\"Color\":{\"packedValue\":\"4294967295\"},\"TextResource\":{\"Name\":\"2\",\"Translations\":[]},\"Shapes\":[]}";
+        Engine.Reset();
+        Floor floor = new GameObject("Floor").AddComponent<Floor>();
+
+        floor.Init(new MapBuilder(ref json).GetFullFloor(), null);
+
+        Assert.Equal(new Vector3(-20, 5, -20), floor.transform.localScale);
+    }
+
+    [Fact]
+    public void AFloorHiddenWhileItBuildsStillBuildsItsBlocks()
+    {
+        typeof(ProxyUnityToEclipse).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        var host = new ViewerHost(Paths.MapData(), RuntimePlatform.Android);
+        host.Start();
+        GameObject upper = null;
+        for (int i = 0; i < 600 && upper == null; i++) { host.Frames(1); upper = GameObject.Find("Floor_1"); }
+        Floor floor = upper.GetComponent<Floor>();
+        Assert.False(floor.BlocksBuilded);
+
+        floor.SetEnable(false);
+        host.Frames(60);
+
+        Assert.True(floor.BlocksBuilded);
+        Assert.False(upper.activeSelf);
+    }
+
+    [Fact]
+    public void ABlockLabelLiesAlongItsBaselineAndTurnsOnlyPastAQuarterTurn()
+    {
+        Engine.Reset();
+        Transform rail = new GameObject("CameraRail").transform;
+        var label = new GameObject("Text3D");
+        label.AddComponent<TextMesh>();
+        label.AddComponent<MeshRenderer>();
+        Block3DText text = label.AddComponent<Block3DText>();
+        text.CameraRail = rail;
+        // A baseline 30 degrees off the x axis, towards +z.
+        var baseline = new Vector3((float)Math.Sqrt(3) / 2, 0, 0.5f);
+        text.BaseLineTitle = new[] { Vector2.zero, new Vector2(baseline.x, baseline.z) };
+
+        Engine.Frame(1f / 30f);
+        Assert.True(Vector3.Angle(label.transform.right, baseline) < 1f);
+
+        rail.eulerAngles = new Vector3(0, 340, 0);
+        for (int i = 0; i < 30; i++) Engine.Frame(1f / 30f);
+        Assert.True(Vector3.Angle(label.transform.right, baseline) < 1f);
+
+        rail.eulerAngles = new Vector3(0, 180, 0);
+        for (int i = 0; i < 30; i++) Engine.Frame(1f / 30f);
+        Assert.True(Vector3.Angle(label.transform.right, -baseline) < 1f);
     }
 }

@@ -329,6 +329,8 @@ public class Block : MonoBehaviour
     public void StartAnimation()
     {
         if (_animation != null) {
+            // Kept so StopAnimation puts the block back where the animation found it.
+            Position = transform.position;
             _animation.Play("SelectedBlock");
         }
 
@@ -367,8 +369,7 @@ public class Block : MonoBehaviour
         // Stop Animation and destroy logo
         if (_animation != null) {
             _animation.Stop();
-            // Position is never set in this class, so the block is moved to its default value
-            // after the animation stops.
+            // Back to the position saved when the animation started.
             transform.position = Position;
         }
 

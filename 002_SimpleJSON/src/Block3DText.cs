@@ -94,9 +94,10 @@ public class Block3DText : MonoBehaviour
             Vector3 lVector = (new Vector3(BaseLineTitle[1].x, 0, BaseLineTitle[1].y) - new Vector3(BaseLineTitle[0].x, 0, BaseLineTitle[0].y)).normalized;
             var eulerAngles = CameraRail.eulerAngles;
             // The rail rotation is reset for a moment so the angle is measured against the rail's
-            // unrotated right axis, then restored.
+            // unrotated right axis, then restored. The angle takes the sign of the turn around the
+            // up axis, so mirrored baselines get opposite yaws.
             CameraRail.eulerAngles = Vector3.zero;
-            float value = Vector3.Angle(lVector, CameraRail.TransformDirection(CameraRail.right));
+            float value = Vector3.Angle(lVector, CameraRail.TransformDirection(CameraRail.right)) * Mathf.Sign(Vector3.Cross(CameraRail.TransformDirection(CameraRail.right), lVector).y);
             CameraRail.eulerAngles = eulerAngles;
 
             _textOrientation = TextOrientation.Normal;
@@ -142,9 +143,8 @@ public class Block3DText : MonoBehaviour
                 {
                     // Yaw difference between camera and text. Beyond ±90 degrees the text would
                     // read upside down, so it flips.
-                    var value = CameraRail.eulerAngles.y - _predifineNormalTextRotation.y;
-                    // The difference is not wrapped, so a camera yaw of 350 against text at 10
-                    // gives 340 and may start a flip.
+                    // Wrapped to -180..180, so a camera yaw of 350 against text at 10 gives -20.
+                    var value = Mathf.DeltaAngle(_predifineNormalTextRotation.y, CameraRail.eulerAngles.y);
                     if (_textOrientation == TextOrientation.Normal && (value < -90f || value > 90f))
                     {
                         StartCoroutine(RotateText(_predifineReverseTextRotation));

@@ -43,7 +43,9 @@ public class BlockDisabler : MonoBehaviour
         // If we change floor, everything is gone
         if (_currentFloor != _block.RefBuilding.CurrentFloor)
         {
+            _currentFloor = _block.RefBuilding.CurrentFloor;
             IsVisible = false;
+            _visibleState = VisibleState.Invisible;
         }
 
         // Check if block become visible

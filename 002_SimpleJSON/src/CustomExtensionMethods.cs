@@ -289,8 +289,8 @@ public static class CustomExtensionMethods
         const string DECIMAL_PATTERN = "(&#([0-9]+);)";
         const string SINGLE_UNICODE_PATTERN = @"(\\u([0-9a-fA-F]{3,4}))";
 
-        // Any exception leaves source as it was at that point. Null input stays null. A bad code
-        // point, or a decimal number too large for Int32, returns the trimmed text with nothing
+        // Any exception leaves source as it was at that point. Null input stays null. A bad decimal
+        // code point, or a decimal number too large for Int32, returns the trimmed text with nothing
         // decoded, because target is dropped.
         try
         {
@@ -305,11 +305,11 @@ public static class CustomExtensionMethods
             // Replace single unicode chars firstly (because them can encode regular "&#ddddd;" chars, for example \u00e1)
             foreach (Match match in mcodes)
             {                
-                // Three or four hex digits give at most 0xFFFF. Values from 0xD800 to 0xDFFF make
-                // ConvertFromUtf32 throw.
+                // Three or four hex digits give at most 0xFFFF, one UTF-16 unit, so the two halves of
+                // a surrogate pair such as \ud83d\ude00 join into one character.
                 inum = System.Convert.ToInt32(match.Groups[2].Value, 16);
                 target.Remove(match.Groups[1].Index - shift, match.Groups[1].Length);
-                target.Insert(match.Groups[1].Index - shift, Char.ConvertFromUtf32(inum));
+                target.Insert(match.Groups[1].Index - shift, (char)inum);
                 shift = shift + match.Groups[1].Length - 1;
             }
 

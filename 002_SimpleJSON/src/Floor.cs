@@ -84,10 +84,10 @@ public class Floor : MonoBehaviour
         BlocksBuilded = false;
         _floorActiveProcessing = false;
         IsTextureLoaded = TextureState.Null;
-        // Width is the sum of absolute corner values, so with LowerPoint.x = -10 and UpperPoint.x
-        // = 30 it is 40; this equals the span only when the corners sit on opposite sides of zero.
-        _width = Math.Abs(FloorDetails.LowerPoint.x) + Math.Abs(FloorDetails.UpperPoint.x);
-        _height = Math.Abs(FloorDetails.LowerPoint.y) + Math.Abs(FloorDetails.UpperPoint.y);
+        // Width is the span between the corners, so with LowerPoint.x = 10 and UpperPoint.x = 30
+        // it is 20.
+        _width = Math.Abs(FloorDetails.UpperPoint.x - FloorDetails.LowerPoint.x);
+        _height = Math.Abs(FloorDetails.UpperPoint.y - FloorDetails.LowerPoint.y);
         this.name = string.Format("Floor_{0}", Id);
 
         _refBuilding = refBuilding;
@@ -333,6 +333,7 @@ public class Floor : MonoBehaviour
         else
         {
             Debug.LogError(string.Format("Texture of floor '{0}' is too big (filesize: {1} MAX_SIZE: {2})", this.name, textureRaw.Length, _TEXTURE_SIZE_MAX));
+            _texture = null;
             IsTextureLoaded = TextureState.Null;
         }
 
@@ -362,7 +363,9 @@ public class Floor : MonoBehaviour
             Top.renderer.sharedMaterial.mainTexture = null;
         }
 
-        if (disableObject)
+        // A floor still building its blocks stays active, since deactivating it would stop
+        // BuildBlocks; Update hides it once the blocks are built.
+        if (disableObject && (IsVisible || BlocksBuilded))
         {
             gameObject.SetActive(IsVisible);
         }

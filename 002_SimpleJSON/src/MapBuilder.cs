@@ -226,7 +226,7 @@ public class MapBuilder
     Dictionary<int, VDMapUtils.Map.NodePoint> nodePoints = new Dictionary<int, VDMapUtils.Map.NodePoint>();
     VDMapUtils.Map.NodePoint nd;
     JSONArray refArray;
-    JSONClass single = null;
+    JSONNode single = null;
     Vector3 pos;
 
     if (array != null)
@@ -250,9 +250,9 @@ public class MapBuilder
         // X is negated to mirror the data into Unity's coordinates, e.g. x = 4 becomes -4; floor
         // bounds and shape points are flipped the same way.
         nd.Position = new Vector3(pos.x * -1, pos.y, pos.z);
-        // Null when the key is missing, so the node has no single path reference.
-        single = obj["SinglePathReference"].AsObject;
-        if (single == null)
+        // Null when the key is missing or null, so the node has no single path reference.
+        single = obj["SinglePathReference"];
+        if (string.IsNullOrEmpty(single.Value))
         {
           nd.SinglePathReference = null;
         }
@@ -273,7 +273,7 @@ public class MapBuilder
   {
     Dictionary<int, VDMapUtils.Map.Path> pathEdges = new Dictionary<int, VDMapUtils.Map.Path>();
     VDMapUtils.Map.Path path;
-    JSONClass single = null;
+    JSONNode single = null;
 
     if (array != null)
     {
@@ -286,10 +286,10 @@ public class MapBuilder
         // The stored integer is cast directly to DirectionOption without checking its range.
         path.PathDirection = (VDMapUtils.Map.DirectionOption)obj["PathDirection"].AsInt;
         path.StartPointId = obj["StartPointId"].AsInt;
-        // Each Usable* key that is missing leaves its value null, which presumably means the edge
-        // is not limited on that side.
-        single = obj["UsableFromDay"].AsObject;
-        if (single == null)
+        // Each Usable* key that is missing or null leaves its value null, which presumably means
+        // the edge is not limited on that side.
+        single = obj["UsableFromDay"];
+        if (string.IsNullOrEmpty(single.Value))
         {
           path.UsableFromDay = null;
         }
@@ -297,8 +297,8 @@ public class MapBuilder
         {
           path.UsableFromDay = single.AsInt;
         }
-        single = obj["UsableFromHour"].AsObject;
-        if (single == null)
+        single = obj["UsableFromHour"];
+        if (string.IsNullOrEmpty(single.Value))
         {
           path.UsableFromHour = null;
         }
@@ -306,8 +306,8 @@ public class MapBuilder
         {
           path.UsableFromHour = single.AsInt;
         }
-        single = obj["UsableTillDay"].AsObject;
-        if (single == null)
+        single = obj["UsableTillDay"];
+        if (string.IsNullOrEmpty(single.Value))
         {
           path.UsableTillDay = null;
         }
@@ -315,8 +315,8 @@ public class MapBuilder
         {
           path.UsableTillDay = single.AsInt;
         }
-        single = obj["UsableTillHour"].AsObject;
-        if (single == null)
+        single = obj["UsableTillHour"];
+        if (string.IsNullOrEmpty(single.Value))
         {
           path.UsableTillHour = null;
         }
@@ -482,7 +482,7 @@ public class MapBuilder
 			byte R = (byte)((value >> 16) & 0xff);
 			byte G = (byte)((value >> 8) & 0xff);
 			byte B = (byte)((value >> 0) & 0xff);
-			return new Color(R, G, B, A);
+			return new Color(R / 255f, G / 255f, B / 255f, A / 255f);
 		}
 		return null;
 	}

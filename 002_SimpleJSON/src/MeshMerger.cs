@@ -63,6 +63,8 @@ public class MeshMerger : MonoBehaviour
         MeshFilter meshFilterGlobal = GetComponent<MeshFilter>();
 
         meshFilterGlobal.mesh.Clear();
+        // The filter's own mesh is released before a new one takes its place.
+        Destroy(meshFilterGlobal.mesh);
 
         meshFilterGlobal.mesh = new Mesh();
         meshFilterGlobal.mesh.CombineMeshes(combineList.ToArray());

@@ -194,7 +194,7 @@ public class PathWay : MonoBehaviour
                     _nodes[i].transform.position = _point3D[i].Position + new Vector3(0f, 6f, 0f);
                     if (_point3D[i].Remarkable)
                     {
-                        _nodes[i].transform.renderer.sharedMaterial.SetColor("_MainColor", Color.green);
+                        _nodes[i].transform.renderer.material.SetColor("_MainColor", Color.green);
                     }
                     nodeOffset = _nodes[i].transform.position;
                 }
@@ -288,14 +288,15 @@ public class PathWay : MonoBehaviour
     }
 
     /// <summary>
-    /// Covers the nodes from the start up to the first remarkable point past idEnd; idStart and
-    /// idEnd count remarkable points, not nodes.
+    /// Covers the nodes from the remarkable point numbered idStart up to the first remarkable point
+    /// past idEnd; idStart and idEnd count remarkable points, not nodes. Null when none is covered
+    /// or no route is drawn.
     /// </summary>
     public Bounds? GetPathwayBounds(int idStart, int idEnd)
     {
         Bounds? ret = null;
 
-        if(_point3D != null && _point3D.Length > idStart)
+        if(_point3D != null && _nodes != null && _point3D.Length > idStart)
         {
             Bounds bounds0 = new Bounds();
             int j = 0;
@@ -303,10 +304,12 @@ public class PathWay : MonoBehaviour
             {
                 if (_point3D[i].Remarkable)
                 {
-                    if (j < idStart || j > idEnd)
+                    if (j > idEnd)
                         break;
                     j++;
                 }
+                if (j <= idStart)
+                    continue;
 
                 if (ret == null)
                 {
@@ -318,7 +321,8 @@ public class PathWay : MonoBehaviour
                     bounds0.Encapsulate(_nodes[i].transform.renderer.bounds);
                 }
             }
-            ret = bounds0;
+            if (ret != null)
+                ret = bounds0;
         }
 
 
@@ -326,13 +330,14 @@ public class PathWay : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns the bounds of the remarkable node numbered idStart, or null if there is none.
+    /// Returns the bounds of the remarkable node numbered idStart, or null if there is none or no
+    /// route is drawn.
     /// </summary>
     public Bounds? GetPathwayBounds(int idStart)
     {
         Bounds? ret = null;
 
-        if (_point3D != null && _point3D.Length > idStart)
+        if (_point3D != null && _nodes != null && _point3D.Length > idStart)
         {
             int j = 0;
             for (int i = 0; i < _point3D.Length; i++)

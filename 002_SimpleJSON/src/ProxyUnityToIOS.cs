@@ -30,16 +30,16 @@ public class ProxyUnityToIOS : IMapDataHandler {
     private static extern string _iosGetCategoryJson(int id);
 
     [DllImport("__Internal")]
-    private static extern byte[] _iosGetDestinationPhoto(int id);
+    private static extern IntPtr _iosGetDestinationPhoto(int id, ref int size);
 
     [DllImport("__Internal")]
     private static extern string _iosGetDestinationMapLogo(int id, int langId);
 
     [DllImport("__Internal")]
-    private static extern byte[] _iosGetDestinationInterfaceLogo(int id, int langId);
+    private static extern IntPtr _iosGetDestinationInterfaceLogo(int id, int langId, ref int size);
 
     [DllImport("__Internal")]
-    private static extern byte[] _iosGetTopicLogo(int id, int langId);
+    private static extern IntPtr _iosGetTopicLogo(int id, int langId, ref int size);
 
     [DllImport("__Internal")]
     private static extern string _iosGetFloorTexture(string id);
@@ -214,7 +214,10 @@ public class ProxyUnityToIOS : IMapDataHandler {
     public byte[] GetDestinationPhoto(int id) {
         byte[] photo = new byte[0];
 
-        photo = _iosGetDestinationPhoto(id);
+        // An array cannot be a P/Invoke return value, so the native side hands a pointer and a size.
+        int size = 0;
+        IntPtr result = _iosGetDestinationPhoto(id, ref size);
+        photo = CopyNativeBytes(result, size);
 
         return photo;
     }
@@ -233,9 +236,23 @@ public class ProxyUnityToIOS : IMapDataHandler {
     public byte[] GetTopicLogo(int id, int langId) {
         byte[] logo = new byte[0];
 
-        logo = _iosGetTopicLogo(id, langId);
+        int size = 0;
+        IntPtr result = _iosGetTopicLogo(id, langId, ref size);
+        logo = CopyNativeBytes(result, size);
 
         return logo;
+    }
+
+    /// <summary>
+    /// Copies size bytes from a native pointer, as the camera orientation floats are copied; empty
+    /// when size is 0.
+    /// </summary>
+    private static byte[] CopyNativeBytes(IntPtr result, int size) {
+        byte[] bytes = new byte[Math.Max(size, 0)];
+        if (size > 0) {
+            Marshal.Copy(result, bytes, 0, size);
+        }
+        return bytes;
     }
 
     /// <summary>

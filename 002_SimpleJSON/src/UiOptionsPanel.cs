@@ -22,8 +22,8 @@ public class UiOptionsPanel : MonoBehaviour
 
     #region ScrollView
 
-    private readonly float _SCROLLVIEW_LEFT;
-    private readonly float _SCROLLVIEW_TOP;
+    private float _SCROLLVIEW_LEFT;
+    private float _SCROLLVIEW_TOP;
     private Rect _scrollViewPosition;
     private Rect _scrollViewPositionOpen;
     private Rect _scrollViewScrollRect;
@@ -32,8 +32,8 @@ public class UiOptionsPanel : MonoBehaviour
     #endregion
     #region Toogle
 
-    private readonly float _TOOGLE_WIDTH;
-    private readonly float _TOOGLE_HEIGHT;
+    private float _TOOGLE_WIDTH;
+    private float _TOOGLE_HEIGHT;
     private readonly float _TOOGLE_MARGIN_LEFT = 10;
     private readonly float _TOOGLE_MARGIN_TOP = 35;
 
@@ -47,10 +47,11 @@ public class UiOptionsPanel : MonoBehaviour
     public GUIStyle _labelStyle;
     #endregion
     #endregion
-    #region Constructor
+    #region Awake
 
-    public UiOptionsPanel()
-            : base()
+    // The screen size is read in Awake, as the engine allows no engine calls while it constructs
+    // the component.
+    void Awake()
     {
         _panelState = PanelState.Close;
         // Layout is scaled from a 480x854 reference screen; on 960x1708 both ratios are 2.

@@ -216,7 +216,7 @@ public class VDCamera : MonoBehaviour
         {
             float f = 0.0f;
             currentPosition = SelectedCamera.transform.position;
-            Vector3 nextPosition = currentPosition + SelectedCamera.transform.forward * distance.Value - currentPosition;
+            Vector3 nextPosition = currentPosition + SelectedCamera.transform.forward * distance.Value;
             while (f < 1.0f && currentPosition.y >= minimumHeight + 55.0f)
             {
                 currentPosition = Vector3.Lerp(SelectedCameraRail.position, nextPosition, f);
@@ -404,8 +404,12 @@ public class VDCamera : MonoBehaviour
         }
 
         _cameraEndPositions.Add(target);
-        _cameraInitialPosition = SelectedCameraRail.position;
-        _cameraReachTargetTimer = time;
+        // A queued move leaves the running move's start point and duration as they are.
+        if (_cameraEndPositions.Count == 1)
+        {
+            _cameraInitialPosition = SelectedCameraRail.position;
+            _cameraReachTargetTimer = time;
+        }
         _resetCameraRotation = false;
         CameraNeedToReachTarget = true;
         if (_cameraLookAt != null && IsGlobalView)
@@ -420,13 +424,13 @@ public class VDCamera : MonoBehaviour
 			_railFinalEulerAngle = _predifineCameraRailFinalEuler;
 
 			float angleDiff = Mathf.Abs(SelectedCameraRail.eulerAngles.y - _railFinalEulerAngle.y);
-			// True when the difference is under 180 degrees. Otherwise 360 is added to the end yaw
-			// so the linear lerp takes the other way around.
+			// True when the difference is under 180 degrees. Otherwise the end yaw is moved one turn
+			// toward the current yaw so the linear lerp takes the shorter way around.
 			bool rotationDirection = 360.0f - angleDiff > 180.0f ? true : false;
 			// toujours rotationner dans le sens de la diff la plus faible
 			if (!rotationDirection)
 			{
-				_railFinalEulerAngle = new Vector3(_railFinalEulerAngle.x, _railFinalEulerAngle.y + 360.0f, _railFinalEulerAngle.z);
+				_railFinalEulerAngle = new Vector3(_railFinalEulerAngle.x, _railFinalEulerAngle.y + (SelectedCameraRail.eulerAngles.y > _railFinalEulerAngle.y ? 360.0f : -360.0f), _railFinalEulerAngle.z);
 			}
         }
     }

@@ -347,9 +347,11 @@ public class ViewerInputHandler : MonoBehaviour
                     }
 
                     // Moves one key past the current floor in FloorScripts order; on the top floor
-                    // Current gives the default key.
-                    enumFloor.MoveNext();
-                    intermediaryFloor = enumFloor.Current.Key;
+                    // there is none, so nothing changes.
+                    if (enumFloor.MoveNext())
+                    {
+                        intermediaryFloor = enumFloor.Current.Key;
+                    }
                 }
                 else if (cmd == "Down")
                 {

@@ -302,14 +302,14 @@ namespace VDUtils
 
                                     // The direction comes from the drop or rise in node height. At
                                     // a "_changeLevel" node of a level route with equal heights, a
-                                    // lower start level gives "goDownTo". Equal heights with no
-                                    // level route add no sentence.
-                                    if (currentNode.Position.y < previousNode.Position.y || (isDestinationFloorLevel && isChangeFloor && levelStart < levelEnd))
+                                    // higher start level gives "goDownTo" and a lower one "goUpTo".
+                                    // Equal heights with no level route add no sentence.
+                                    if (currentNode.Position.y < previousNode.Position.y || (isDestinationFloorLevel && isChangeFloor && levelStart > levelEnd))
                                     {
                                         instructions[languageId].Add(string.Format(_stringTablesNormalFindPath[languageIndex]["goDownTo"], floorName) + " ");
                                         instructionsSMS[languageId].Add(string.Format(_stringTablesCondensedFindPath[languageIndex]["goDownTo"], floorName) + " ");
                                     }
-                                    else if (currentNode.Position.y > previousNode.Position.y || (isDestinationFloorLevel && isChangeFloor && levelStart > levelEnd))
+                                    else if (currentNode.Position.y > previousNode.Position.y || (isDestinationFloorLevel && isChangeFloor && levelStart < levelEnd))
                                     {
                                         instructions[languageId].Add(string.Format(_stringTablesNormalFindPath[languageIndex]["goUpTo"], floorName) + " ");
                                         instructionsSMS[languageId].Add(string.Format(_stringTablesCondensedFindPath[languageIndex]["goUpTo"], floorName) + " ");
@@ -460,8 +460,8 @@ namespace VDUtils
 
 
                         // This is the first real turn after a straight run. It adds a sentence and
-                        // a key point. The skip flag is left set, so the else branch below resets
-                        // it from the angle.
+                        // a key point, and clears the skip flag so the turn's leg starts a new
+                        // distance.
                         if (aFloorToSkipWasFound && !AngleIsConsideredStraight(yawAngle) && aFloorToSkipWasReported == false)
                         {
                             if (makeInstructions)
@@ -473,7 +473,7 @@ namespace VDUtils
                             if (!importantNodePoints.Contains(pathList[i]))
                                 importantNodePoints.Add(pathList[i]);
 
-                            aFloorToSkipWasFound = true;
+                            aFloorToSkipWasFound = false;
                         }
                         else
                         {
@@ -771,10 +771,9 @@ namespace VDUtils
                 var currentLanguageTable = new Dictionary<string, string>();
 
                 // An Unknown language or a missing table skips the rest of the entry, and
-                // languagePosition is not advanced. The next entry then reuses the same position,
-                // so Languages[languagePosition] no longer points at it. A repeated language or
-                // key makes Add throw.
-                if (Languages[languagePosition] == LanguageIndex.Unknown || normalItineraryJsonArray == null) continue;
+                // languagePosition still moves on to the next entry. A repeated language or key
+                // makes Add throw.
+                if (Languages[languagePosition] == LanguageIndex.Unknown || normalItineraryJsonArray == null) { languagePosition++; continue; }
                 
 
 
@@ -795,9 +794,9 @@ namespace VDUtils
 
                 currentLanguageTable = new Dictionary<string, string>();
 
-                // A language with a normal table but no condensed table has no SMS table.
-                // DescribePath still reads one for every normal-table language.
-                if (Languages[languagePosition] == LanguageIndex.Unknown || condensedItineraryJsonArray == null) continue;
+                // DescribePath reads an SMS table for every normal-table language, so a language
+                // with no condensed table loses its normal table too.
+                if (Languages[languagePosition] == LanguageIndex.Unknown || condensedItineraryJsonArray == null) { _stringTablesNormalFindPath.Remove(Languages[languagePosition]); languagePosition++; continue; }
 
                 foreach (JSONNode item2 in condensedItineraryJsonArray)
                 {
