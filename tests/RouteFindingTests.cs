@@ -167,9 +167,12 @@ public class RouteFindingTests
     [Fact]
     public void ALevelRouteThatRisesSaysGoUp()
     {
-        _map.Building.NodePoints[1] = new NodePoint { Id = 1, Name = "_level_0", Floor = 0, Position = new Vector3(0, 5, 0), DestinationReference = new List<int> { 1 } };
-        _map.Building.NodePoints[2] = new NodePoint { Id = 2, Name = "_changeLevel", Floor = 1, Position = new Vector3(10, 5, 0), DestinationReference = new List<int>() };
-        _map.Building.NodePoints[3] = new NodePoint { Id = 3, Name = "_level_1", Floor = 1, Position = new Vector3(10, 5, 10), DestinationReference = new List<int> { 2 } };
+        Node(1, 0, 0, 5, 0, 1);
+        Node(2, 1, 10, 5, 0);
+        Node(3, 1, 10, 5, 10, 2);
+        _map.Building.NodePoints[1].Name = "_level_0";
+        _map.Building.NodePoints[2].Name = "_changeLevel";
+        _map.Building.NodePoints[3].Name = "_level_1";
         Edge(1, 2);
         Edge(2, 3);
         int[] floors;

@@ -25,15 +25,21 @@ public sealed class Session
     public Session(RuntimePlatform platform = RuntimePlatform.Android, bool testerMode = true)
     {
         _current = this;
-        typeof(ProxyUnityToEclipse).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        RendererSettings.Instance.SetDefaultOptions();
-        Host = new ViewerHost(Paths.MapData(), platform);
+        Host = NewHost(platform);
         Host.App.TesterMode = testerMode;
         Host.Start();
         // Only the Android proxy tells the app that the map is ready; elsewhere the same time passes.
         if (platform != RuntimePlatform.Android) Host.Frames(200);
         for (int i = 0; i < 600 && platform == RuntimePlatform.Android && !Calls.Contains("Launch"); i++) Host.Frames(1);
         Assert.True(platform != RuntimePlatform.Android || Calls.Contains("Launch"));
+    }
+
+    /// <summary>A host over the sample map, with the viewer's singletons started afresh.</summary>
+    public static ViewerHost NewHost(RuntimePlatform platform)
+    {
+        typeof(ProxyUnityToEclipse).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        RendererSettings.Instance.SetDefaultOptions();
+        return new ViewerHost(Paths.MapData(), platform);
     }
 
     public List<string> Calls { get { lock (Host.AppCalls) return Host.AppCalls.ToList(); } }

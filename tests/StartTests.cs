@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using Example;
 using UnityEngine;
 using Xunit;
@@ -47,8 +46,7 @@ public class StartTests
     [Fact]
     public void AFloorHiddenWhileItBuildsStillBuildsItsBlocks()
     {
-        typeof(ProxyUnityToEclipse).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        var host = new ViewerHost(Paths.MapData(), RuntimePlatform.Android);
+        ViewerHost host = Session.NewHost(RuntimePlatform.Android);
         host.Start();
         GameObject upper = null;
         for (int i = 0; i < 600 && upper == null; i++) { host.Frames(1); upper = GameObject.Find("Floor_1"); }

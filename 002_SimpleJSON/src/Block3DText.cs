@@ -97,7 +97,8 @@ public class Block3DText : MonoBehaviour
             // unrotated right axis, then restored. The angle takes the sign of the turn around the
             // up axis, so mirrored baselines get opposite yaws.
             CameraRail.eulerAngles = Vector3.zero;
-            float value = Vector3.Angle(lVector, CameraRail.TransformDirection(CameraRail.right)) * Mathf.Sign(Vector3.Cross(CameraRail.TransformDirection(CameraRail.right), lVector).y);
+            Vector3 railRight = CameraRail.TransformDirection(CameraRail.right);
+            float value = Vector3.Angle(lVector, railRight) * Mathf.Sign(Vector3.Cross(railRight, lVector).y);
             CameraRail.eulerAngles = eulerAngles;
 
             _textOrientation = TextOrientation.Normal;
