@@ -119,9 +119,9 @@ public class Block : MonoBehaviour
     BlockBuilder _blockBuilder;
 
     // Save options changes
-    bool _rendererOption1;
-    bool _rendererOption2;
-    bool _rendererOption3;
+    bool _drawBlocks;
+    bool _drawBlocksText;
+    bool _drawWireframes;
     bool _rendererOptionsUpdated;
     #endregion
 
@@ -207,9 +207,9 @@ public class Block : MonoBehaviour
         catch (System.Exception e) { Logger.DebugLog(e.Message); }
 
         // Save visibility options values
-        _rendererOption1 = RendererSettings.Instance.DrawBlocks;
-        _rendererOption2 = RendererSettings.Instance.DrawBlocksText;
-        _rendererOption3 = RendererSettings.Instance.DrawWireframes;
+        _drawBlocks = RendererSettings.Instance.DrawBlocks;
+        _drawBlocksText = RendererSettings.Instance.DrawBlocksText;
+        _drawWireframes = RendererSettings.Instance.DrawWireframes;
         // The current settings are saved so that Update reacts only to later changes.
         _rendererOptionsUpdated = false;
 
@@ -433,21 +433,21 @@ public class Block : MonoBehaviour
         // Update visibility if options are modified
         if (RendererSettings.Instance.UseRendererOptions)
         {
-            if (_rendererOption1 != RendererSettings.Instance.DrawBlocks)
+            if (_drawBlocks != RendererSettings.Instance.DrawBlocks)
             {
-                _rendererOption1 = RendererSettings.Instance.DrawBlocks;
+                _drawBlocks = RendererSettings.Instance.DrawBlocks;
                 _rendererOptionsUpdated = true;
             }
 
-            if (_rendererOption2 != RendererSettings.Instance.DrawBlocksText)
+            if (_drawBlocksText != RendererSettings.Instance.DrawBlocksText)
             {
-                _rendererOption2 = RendererSettings.Instance.DrawBlocksText;
+                _drawBlocksText = RendererSettings.Instance.DrawBlocksText;
                 _rendererOptionsUpdated = true;
             }
 
-            if (_rendererOption3 != RendererSettings.Instance.DrawWireframes)
+            if (_drawWireframes != RendererSettings.Instance.DrawWireframes)
             {
-                _rendererOption3 = RendererSettings.Instance.DrawWireframes;
+                _drawWireframes = RendererSettings.Instance.DrawWireframes;
                 _rendererOptionsUpdated = true;
             }
 

@@ -338,12 +338,12 @@ public static class CustomExtensionMethods
     public static string EncodeToUtf8(this string text)
     {
         string encodedText = string.Empty;
-        foreach (char asciiChar in text)
+        foreach (char character in text)
         {
-            if (asciiChar > 127) // caractères spéciaux
-                encodedText += string.Format("%{0}", ((int)asciiChar).ToString("X"));
+            if (character > 127) // caractères spéciaux
+                encodedText += string.Format("%{0}", ((int)character).ToString("X"));
             else
-                encodedText += asciiChar;
+                encodedText += character;
         }
         return encodedText;
     }

@@ -114,8 +114,8 @@ public class DebugMapDataHandler : IMapDataHandler
 	/// </summary>
 	private Dictionary<int, NodePoint> GetNodePoints()
 	{
-		string nodeFilePath = "/storage/emulated/0/.MapData";
-		string path = Path.Combine(nodeFilePath, "Nodes");
+		string dataPath = "/storage/emulated/0/.MapData";
+		string path = Path.Combine(dataPath, "Nodes");
 		path = Path.Combine(path, "nodes.json");
 
 		if (File.Exists(path))
@@ -133,8 +133,8 @@ public class DebugMapDataHandler : IMapDataHandler
 	/// </summary>
 	private Dictionary<int, VDMapUtils.Map.Path> GetPathEdges()
 	{
-		string pathsEdges = "/storage/emulated/0/.MapData";
-		string path = Path.Combine(pathsEdges, "PathEdges");
+		string dataPath = "/storage/emulated/0/.MapData";
+		string path = Path.Combine(dataPath, "PathEdges");
 		path = Path.Combine(path, "pathedges.json");
 
 		if (File.Exists(path))
@@ -209,9 +209,9 @@ public class DebugMapDataHandler : IMapDataHandler
 
       rawJson = StreamAssetReader(path);
       mapBuilder = new MapBuilder(ref rawJson);
-      var ht = mapBuilder.GetCategory();
+      var category = mapBuilder.GetCategory();
       // The key is the Id read inside the file, not the folder id, so a duplicate Id throws here.
-      map.Categories.Add(ht.Id, ht);
+      map.Categories.Add(category.Id, category);
     }
 
     // Nodes and edges are attached last, after building has produced the building object.

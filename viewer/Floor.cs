@@ -51,7 +51,7 @@ public class Floor : MonoBehaviour
     private MeshMerger _staticBlocksMeshMerger;
     private MeshMerger _dynamicBlocksMeshMerger;
 
-    private bool _rendererOption1, _rendererOption2;
+    private bool _drawFloor, _drawFloorTexture;
     private bool _rendererOptionsUpdated;
 
     public enum TextureState 
@@ -135,8 +135,8 @@ public class Floor : MonoBehaviour
     /// </summary>
     private void Start()
     {
-        _rendererOption1 = RendererSettings.Instance.DrawFloor;
-        _rendererOption2 = RendererSettings.Instance.DrawFloorTexture;
+        _drawFloor = RendererSettings.Instance.DrawFloor;
+        _drawFloorTexture = RendererSettings.Instance.DrawFloorTexture;
         _rendererOptionsUpdated = false;
 
         var start = DateTime.Now;
@@ -164,14 +164,14 @@ public class Floor : MonoBehaviour
         }
 
         // Update renderer settings
-        if (_rendererOption1 != RendererSettings.Instance.DrawFloor || _rendererOption2 != RendererSettings.Instance.DrawFloorTexture)
+        if (_drawFloor != RendererSettings.Instance.DrawFloor || _drawFloorTexture != RendererSettings.Instance.DrawFloorTexture)
         {
             _rendererOptionsUpdated = true;
         }
         if (_rendererOptionsUpdated)
         {
             // Draw floor changed
-            if (_rendererOption1 != RendererSettings.Instance.DrawFloor)
+            if (_drawFloor != RendererSettings.Instance.DrawFloor)
             {
                 foreach (Transform transf in gameObject.transform)
                 {
@@ -181,12 +181,12 @@ public class Floor : MonoBehaviour
                         meshRenderer.enabled = RendererSettings.Instance.DrawFloor;
                     }
                 }
-                _rendererOption1 = RendererSettings.Instance.DrawFloor;
+                _drawFloor = RendererSettings.Instance.DrawFloor;
             }
             // Draw texture changed
-            else if (_rendererOption2 != RendererSettings.Instance.DrawFloorTexture)
+            else if (_drawFloorTexture != RendererSettings.Instance.DrawFloorTexture)
             {
-                _rendererOption2 = RendererSettings.Instance.DrawFloorTexture;
+                _drawFloorTexture = RendererSettings.Instance.DrawFloorTexture;
             }
 
             _rendererOptionsUpdated = false;

@@ -102,21 +102,21 @@ public class MapBuilder
 	{
     JSONNode compactRoot = JSON.Parse(_rawJson);
 
-    DestinationFullJson design = new DestinationFullJson();
+    DestinationFullJson destination = new DestinationFullJson();
 
-    design.Id = compactRoot["Id"].AsInt;
-    design.HasAdditionalInfo = compactRoot["HasAdditionalInfo"].AsBool;
-    design.Categories = GetArrayOfInt(compactRoot["Categories"].AsArray);
-    design.Description = GetResources(compactRoot["Description"].AsObject);
+    destination.Id = compactRoot["Id"].AsInt;
+    destination.HasAdditionalInfo = compactRoot["HasAdditionalInfo"].AsBool;
+    destination.Categories = GetArrayOfInt(compactRoot["Categories"].AsArray);
+    destination.Description = GetResources(compactRoot["Description"].AsObject);
     // Reads the key "DestionationsPoints" exactly as spelled in the data.
-    design.DestinationsPoints = GetDestinationPoints(compactRoot["DestionationsPoints"].AsArray);
-    design.ShapeIndexes.ActualShapeList = GetShapeIndexes(compactRoot["ShapeIndexes"].AsObject);
-    design.HiddenTopics = GetArrayOfInt(compactRoot["HiddenTopics"].AsArray);
-    design.Topics = GetArrayOfInt(compactRoot["Topics"].AsArray);
-    design.TextResource = GetResources(compactRoot["TextResource"].AsObject);
-    design.ExternalDatas = GetExternalData(compactRoot["ExternalDatas"].AsArray);
+    destination.DestinationsPoints = GetDestinationPoints(compactRoot["DestionationsPoints"].AsArray);
+    destination.ShapeIndexes.ActualShapeList = GetShapeIndexes(compactRoot["ShapeIndexes"].AsObject);
+    destination.HiddenTopics = GetArrayOfInt(compactRoot["HiddenTopics"].AsArray);
+    destination.Topics = GetArrayOfInt(compactRoot["Topics"].AsArray);
+    destination.TextResource = GetResources(compactRoot["TextResource"].AsObject);
+    destination.ExternalDatas = GetExternalData(compactRoot["ExternalDatas"].AsArray);
 
-		return design;
+		return destination;
 	}
 
   public Dictionary<int, NodePoint> GetNodePoints()

@@ -179,7 +179,7 @@ public class PathWay : MonoBehaviour
             _nodes = new GameObject[nbNodes];
 
             Vector3? previousPoint = null;
-            Bounds bounds0 = new Bounds();
+            Bounds pathBounds = new Bounds();
 
             // Instantiate prefab and create nodes
             for (i = 0; i < nbNodes; i++)
@@ -216,13 +216,13 @@ public class PathWay : MonoBehaviour
 
                 // A zero-extent Bounds means nothing has been added yet; later nodes are merged
                 // in.
-                if (bounds0.extents == Vector3.zero)
+                if (pathBounds.extents == Vector3.zero)
                 {
-                    bounds0 = new Bounds(_nodes[i].transform.renderer.bounds.center, _nodes[i].transform.renderer.bounds.size);
+                    pathBounds = new Bounds(_nodes[i].transform.renderer.bounds.center, _nodes[i].transform.renderer.bounds.size);
                 }
                 else
                 {
-                    bounds0.Encapsulate(_nodes[i].transform.renderer.bounds);
+                    pathBounds.Encapsulate(_nodes[i].transform.renderer.bounds);
                 }
                 // Every line point starts at the first node and is moved out by Update.
                 _lineRenderer.SetPosition(i, _nodes[0].transform.position);
@@ -256,7 +256,7 @@ public class PathWay : MonoBehaviour
             _refBuiding.SetVisibleFloors(shownFloorNames.ToArray());
 
             // Zoom on Path
-            bounds = bounds0;
+            bounds = pathBounds;
             _refCamera.Move(bounds.Value.center, 2, true, true, ref bounds, null, _pathZoomCoef);
 
         }
@@ -298,7 +298,7 @@ public class PathWay : MonoBehaviour
 
         if(_point3D != null && _nodes != null && _point3D.Length > idStart)
         {
-            Bounds bounds0 = new Bounds();
+            Bounds pathBounds = new Bounds();
             int j = 0;
             for (int i = 0; i < _point3D.Length; i++)
             {
@@ -313,16 +313,16 @@ public class PathWay : MonoBehaviour
 
                 if (ret == null)
                 {
-                    bounds0 = new Bounds(_nodes[i].transform.renderer.bounds.center, _nodes[i].transform.renderer.bounds.size);
-                    ret = bounds0;
+                    pathBounds = new Bounds(_nodes[i].transform.renderer.bounds.center, _nodes[i].transform.renderer.bounds.size);
+                    ret = pathBounds;
                 }
                 else
                 {
-                    bounds0.Encapsulate(_nodes[i].transform.renderer.bounds);
+                    pathBounds.Encapsulate(_nodes[i].transform.renderer.bounds);
                 }
             }
             if (ret != null)
-                ret = bounds0;
+                ret = pathBounds;
         }
 
 

@@ -184,8 +184,8 @@ public class ProxyUnityToEclipse : IMapDataHandler {
             args[0] = topicId;
 			json = _androidObj.Call<string>("GetTopicJson", args);
             MapBuilder builder = new MapBuilder(ref json);
-            TopicJson topics = builder.GetTopic();
-            _mapData.Topics[index] = topics;
+            TopicJson topic = builder.GetTopic();
+            _mapData.Topics[index] = topic;
             index++;
         }
 

@@ -39,14 +39,14 @@ public class ProxyUnityToWP8 : IMapDataHandler
     {
         MapDataJsonLight mapDatas = new MapDataJsonLight();
 
-        string building = Proxy.GetBuildingJson();
+        string json = Proxy.GetBuildingJson();
         // An empty or null building string is only logged; parsing still goes ahead with it.
-        if (building == null || building.Length == 0)
+        if (json == null || json.Length == 0)
         {
             Logger.DebugLog("Json is null!!!!");
         }
 
-        MapBuilder mapBuilder = new MapBuilder(ref building);
+        MapBuilder mapBuilder = new MapBuilder(ref json);
         mapDatas.Building = mapBuilder.GetBuilding();
 
         // Floors array is sized from the building, so Floors[i] lines up with Building.Floors[i].
@@ -58,13 +58,13 @@ public class ProxyUnityToWP8 : IMapDataHandler
             Logger.DebugLog("Getting floor: " + floor.TextResource.Name);
 
             // Floors are requested by their text resource name, not by a numeric id.
-            building = Proxy.GetFloorJson(floor.TextResource.Name);
-            if (building == null || building.Length == 0)
+            json = Proxy.GetFloorJson(floor.TextResource.Name);
+            if (json == null || json.Length == 0)
             {
                 Logger.DebugLog("Json is null!!!!");
             }
             
-            mapBuilder = new MapBuilder(ref building);
+            mapBuilder = new MapBuilder(ref json);
             mapDatas.Floors[index] = mapBuilder.GetFullFloor();
             index++;
         }
@@ -73,8 +73,8 @@ public class ProxyUnityToWP8 : IMapDataHandler
         mapDatas.HiddenTopics = new Dictionary<int, HiddenTopic>();
         foreach (Int32 id in mapDatas.Building.HiddenTopicsId)
         {
-            building = Proxy.GetHiddenTopicJson(id);
-            mapBuilder = new MapBuilder(ref building);
+            json = Proxy.GetHiddenTopicJson(id);
+            mapBuilder = new MapBuilder(ref json);
             HiddenTopic hiddenTopic = mapBuilder.GetHiddenTopic();
             // Add throws on a repeated id, so two hidden topics with the same Id stop the build.
             mapDatas.HiddenTopics.Add(hiddenTopic.Id, hiddenTopic);
@@ -83,8 +83,8 @@ public class ProxyUnityToWP8 : IMapDataHandler
         mapDatas.Categories = new Dictionary<int, Category>();
         foreach (Int32 id in mapDatas.Building.CategoriesId)
         {
-            building = Proxy.GetCategoriesJson(id);
-            mapBuilder = new MapBuilder(ref building);
+            json = Proxy.GetCategoriesJson(id);
+            mapBuilder = new MapBuilder(ref json);
             Category category = mapBuilder.GetCategory();
             // Same rule as hidden topics: a repeated category Id throws.
             mapDatas.Categories.Add(category.Id, category);

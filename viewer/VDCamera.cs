@@ -67,7 +67,7 @@ public class VDCamera : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        Color wireframeColor;
+        Color color;
         Bounds? selectedTargetBounds = null;
         _firstLaunch = true;
 
@@ -79,9 +79,9 @@ public class VDCamera : MonoBehaviour
         Logger.DebugLog("start GetInitialCameraOrientation");
         RendererSettings.Instance.IsTesterMode = ProxyUnityToEclipse.Instance.EnableTesterMode();
         _predifineCameraRailFinalEuler = ProxyUnityToEclipse.Instance.GetInitialCameraOrientation();
-        if(ProxyUnityToEclipse.Instance.GetWireframesColor(out wireframeColor))
+        if(ProxyUnityToEclipse.Instance.GetWireframesColor(out color))
         {
-            WireframeMaterial.color = wireframeColor;
+            WireframeMaterial.color = color;
         }
         Logger.DebugLog("GetInitialCameraOrientation done!");
         _railInitialEulerAngle = SelectedCameraRail.eulerAngles;
@@ -117,9 +117,9 @@ public class VDCamera : MonoBehaviour
 
         // The out colour is reused here for the background, so it holds whatever the host returned
         // last.
-        if(ProxyUnityToEclipse.Instance.GetUnityBackgroundColor(out wireframeColor))
+        if(ProxyUnityToEclipse.Instance.GetUnityBackgroundColor(out color))
         {
-            SelectedCamera.backgroundColor = wireframeColor;
+            SelectedCamera.backgroundColor = color;
         }
     }
 
@@ -197,18 +197,18 @@ public class VDCamera : MonoBehaviour
     {
         bool tooLow = false;
         float minimumHeight = float.MaxValue;
-        float testedMaximumHeight = 0.0f;
+        float testedMinimumHeight = 0.0f;
         Vector3 currentPosition = Vector3.zero;
 
         string[] visibleFloors = _buildingScript.VisibleFloors;
         
         foreach (string floor in visibleFloors)
         {
-            testedMaximumHeight = _buildingScript.Floors[floor].localPosition.y;
+            testedMinimumHeight = _buildingScript.Floors[floor].localPosition.y;
             
-            if(testedMaximumHeight < minimumHeight)
+            if(testedMinimumHeight < minimumHeight)
             {
-                minimumHeight = testedMaximumHeight;
+                minimumHeight = testedMinimumHeight;
             }
         }
         

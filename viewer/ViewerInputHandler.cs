@@ -163,7 +163,7 @@ public class ViewerInputHandler : MonoBehaviour
     private void MouseHandler()
     {
 		float scrollAxis       = 0;
-		Vector3 deltaMousePosition = Input.mousePosition;
+		Vector3 mousePosition = Input.mousePosition;
 		
 		// Handle mouse zooming
 		scrollAxis = Input.GetAxis( "Mouse ScrollWheel" );
@@ -191,7 +191,7 @@ public class ViewerInputHandler : MonoBehaviour
 			// Picking runs before the release throw and the drag reset, so a drag that ends here
 			// does not also pick.
 			if( !DragGestureController.IsItDragging )
-				this.MousePickingHandler(deltaMousePosition);
+				this.MousePickingHandler(mousePosition);
 			
 			if ( ZoomGestureController.State == FingerGesture.GestureState.Off
 				 && TwistGestureController.State == FingerGesture.GestureState.Off )
@@ -209,11 +209,11 @@ public class ViewerInputHandler : MonoBehaviour
 		if ( TouchStateController == ViewerInputHandler.TouchState.OnTouchDown )
 		{
 			DragGestureController.Pos[0] = DragGestureController.Pos[1];
-			DragGestureController.Pos[1] = this._refVDCamera.SelectedCameraRail.TransformDirection( deltaMousePosition.x, 0, deltaMousePosition.y );
+			DragGestureController.Pos[1] = this._refVDCamera.SelectedCameraRail.TransformDirection( mousePosition.x, 0, mousePosition.y );
 			
 			// We want to reserve Position[0] as the previous position, which there
 			//  is none, first time an input is found.
-			DragGestureController.Pos[1] = this._refVDCamera.SelectedCameraRail.TransformDirection( deltaMousePosition.x, 0, deltaMousePosition.y );
+			DragGestureController.Pos[1] = this._refVDCamera.SelectedCameraRail.TransformDirection( mousePosition.x, 0, mousePosition.y );
 			DragGestureController.NumberDraggingPositions++;
 			DragGestureController.NumberDraggingPositions = DragGestureController.NumberDraggingPositions >= 2 ? 2 : DragGestureController.NumberDraggingPositions;
 			
@@ -246,8 +246,8 @@ public class ViewerInputHandler : MonoBehaviour
             return;
         }
 		
-		string litmusCollider = string.Empty;
-		string intID = "-1";
+		string colliderName = string.Empty;
+		string idText = "-1";
 		
 		try{
 			RaycastHit hit;
@@ -256,29 +256,29 @@ public class ViewerInputHandler : MonoBehaviour
 	        if (Physics.Raycast(ray, out hit, Mathf.Infinity, this._MOUSE_PICKING_LAYER))
 			{
 				// Collider names follow "<id>_..."; names starting with "-1" are skipped.
-				litmusCollider = hit.collider.transform.name;
+				colliderName = hit.collider.transform.name;
 				
-				Logger.DebugLog("Click on : " + litmusCollider);
+				Logger.DebugLog("Click on : " + colliderName);
 				
-				if (! litmusCollider.StartsWith("-1") )
+				if (! colliderName.StartsWith("-1") )
 				{
-					intID = litmusCollider.Split('_')[0];
+					idText = colliderName.Split('_')[0];
 					
-					if (litmusCollider.Contains("Billboard") || litmusCollider.Contains("ShopInfoSign") )
+					if (colliderName.Contains("Billboard") || colliderName.Contains("ShopInfoSign") )
 			        {
-			            Logger.DebugLog(string.Format( "Click on billboard go to shopinfo with id: '{0}'", intID));
+			            Logger.DebugLog(string.Format( "Click on billboard go to shopinfo with id: '{0}'", idText));
 			
 						// Int32.Parse throws on an id that is not a number; the outer catch
 						// silently drops the click.
-						ProxyUnityToEclipse.Instance.GoToShopInfo( Int32.Parse(intID) ); //call BB to open the poi UI
+						ProxyUnityToEclipse.Instance.GoToShopInfo( Int32.Parse(idText) ); //call BB to open the poi UI
 			        }
 					else
 					{
-						int _intId = -1;
+						int destinationId = -1;
 						// A name with no number selects -1 and keeps the current pathway.
-						try{_intId = Int32.Parse(intID); this._pathway.DestroyPathway();}catch{}
+						try{destinationId = Int32.Parse(idText); this._pathway.DestroyPathway();}catch{}
 						
-			            this._building.SelectDestination( _intId, false, true );
+			            this._building.SelectDestination( destinationId, false, true );
 					}
 				}
 			}
