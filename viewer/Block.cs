@@ -162,8 +162,7 @@ public class Block : MonoBehaviour
 
         // Destination outline creation
         var points = _shape.ShapePoints;
-        var drawJustTopWireframe = false;
-        drawJustTopWireframe =  ProxyUnityToEclipse.Instance.EnableDrawJustTopWireframe();
+        var drawJustTopWireframe = ProxyUnityToEclipse.Instance.EnableDrawJustTopWireframe();
         // A closed outline repeats its first point at the end, so fewer than two points gives no
         // segment and Vertices stays null, which also turns off wireframe drawing.
         if (points.Length >= 2)

@@ -223,16 +223,12 @@ public class DebugMapDataHandler : IMapDataHandler
 
 	public string GetItineraryJson()
 	{
-		string itinerary = string.Empty;
-
 		//Get root map folder path
 		string filePath = "/storage/emulated/0/.MapData";
 		//Get itenerary.json on specific folder
 		filePath = Path.Combine(filePath, "Itinerary");
 		filePath = Path.Combine(filePath, "itinerary.json");
-		itinerary = StreamAssetReader(filePath);
-
-		return itinerary;
+		return StreamAssetReader(filePath);
 	}
 
 	public byte[] GetDestinationPhoto(int id)
@@ -243,9 +239,7 @@ public class DebugMapDataHandler : IMapDataHandler
 		filePath = Path.Combine(filePath, "Destinations");
 		filePath = Path.Combine(filePath, id.ToString());
 		filePath = Path.Combine(filePath, "Photo.png");
-		byte[] photo = GetImageFromFile(filePath);
-
-		return photo;
+		return GetImageFromFile(filePath);
 	}
 
 	public byte[] GetDestinationMapLogo(int id, int langId)
@@ -257,9 +251,7 @@ public class DebugMapDataHandler : IMapDataHandler
 		filePath = Path.Combine(filePath, id.ToString());
 		// File name is MapLogo_ followed by the language id, e.g. MapLogo_2.png for langId 2.
 		filePath = Path.Combine(filePath, string.Format("{0}{1}.png", "MapLogo_", langId));
-		byte[] image = GetImageFromFile(filePath);
-
-		return image;
+		return GetImageFromFile(filePath);
 	}
 
 	public byte[] GetTopicLogo(int id, int langId)
@@ -271,9 +263,7 @@ public class DebugMapDataHandler : IMapDataHandler
 		filePath = Path.Combine(filePath, id.ToString());
 		// File name is Logo_ followed by the language id, e.g. Logo_3.png for langId 3.
 		filePath = Path.Combine(filePath, string.Format("{0}{1}.png", "Logo_", langId));
-		byte[] image = GetImageFromFile(filePath);
-
-		return image;
+		return GetImageFromFile(filePath);
 	}
 
 	public byte[] GetFloorTexture(string id)
@@ -284,9 +274,7 @@ public class DebugMapDataHandler : IMapDataHandler
     filePath = Path.Combine(filePath, "Floors");
     filePath = Path.Combine(filePath, id.ToString());
     filePath = Path.Combine(filePath, "Texture.png");
-    byte[] image = GetImageFromFile(filePath);
-
-    return image;
+    return GetImageFromFile(filePath);
 	}
 
   /// <summary>

@@ -167,9 +167,7 @@ public class MapBuilder
 
   private List<DestinationPointJson> GetDestinationPoints(JSONArray array)
   {
-    List<DestinationPointJson> dp = new List<DestinationPointJson>();
-
-    return dp;
+    return new List<DestinationPointJson>();
   }
 
   private List<ShapeId> GetShapeIndexes(JSONNode node)

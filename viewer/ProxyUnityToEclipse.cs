@@ -220,11 +220,7 @@ public class ProxyUnityToEclipse : IMapDataHandler {
     }
 
     public string GetItineraryJson() {
-        string jsonItinerary = string.Empty;
-
-        jsonItinerary = _androidObj.Call<string>("GetItineraryJson");
-
-        return jsonItinerary;
+        return _androidObj.Call<string>("GetItineraryJson");
     }
 	
     private void SetCodeRevision() {
@@ -235,11 +231,9 @@ public class ProxyUnityToEclipse : IMapDataHandler {
     }
 
     public byte[] GetDestinationPhoto(int id) {
-        byte[] photo = new byte[0];
         object[] args = new object[1];
         args[0] = id;
-        photo = _androidObj.Call<byte[]>("GetDestinationPhoto", args);
-        return photo;
+        return _androidObj.Call<byte[]>("GetDestinationPhoto", args);
     }
 
     /// <summary>
@@ -266,12 +260,10 @@ public class ProxyUnityToEclipse : IMapDataHandler {
     }
 
     public byte[] GetTopicLogo(int id, int langId) {
-        byte[] logo = new byte[0];
         object[] args = new object[2];
         args[0] = id;
         args[1] = langId;
-        logo = _androidObj.Call<byte[]>("GetTopicLogo", args);
-        return logo;
+        return _androidObj.Call<byte[]>("GetTopicLogo", args);
     }
 
     public byte[] GetFloorTexture(string id) {
@@ -288,11 +280,9 @@ public class ProxyUnityToEclipse : IMapDataHandler {
     }
 
     public string GetFloorPath(string id) {
-        string jsonPath = string.Empty;
         object[] args = new object[1];
         args[0] = id;
-        jsonPath = _androidObj.Call<string>("GetFloorPath", args);
-        return jsonPath;
+        return _androidObj.Call<string>("GetFloorPath", args);
     }
 
     /// <summary>
@@ -477,9 +467,7 @@ public class ProxyUnityToEclipse : IMapDataHandler {
     /// </summary>
     /// <returns>The floor texture maximum size.</returns>
     public long GetFloorTextureSizeMax() {
-        long floorTextureSizeMax = 0;
-        floorTextureSizeMax = _androidObj.Call<long>("GetFloorTextureSizeMax");
-        return floorTextureSizeMax;
+        return _androidObj.Call<long>("GetFloorTextureSizeMax");
     }
 
     /// <summary>
@@ -487,11 +475,7 @@ public class ProxyUnityToEclipse : IMapDataHandler {
     /// </summary>
     /// <returns><c>true</c> if unity should draw wireframe; otherwise, <c>false</c>.</returns>
     public bool EnableDrawWireframe() {
-        // The starting value is always overwritten, so the result always comes from Java. The same
-        // holds for the other settings getters below.
-        bool enableDrawWireframe = true;
-        enableDrawWireframe = _androidObj.Call<bool>("EnableDrawWireframe");
-        return enableDrawWireframe;
+        return _androidObj.Call<bool>("EnableDrawWireframe");
     }
 
     /// <summary>
@@ -499,9 +483,7 @@ public class ProxyUnityToEclipse : IMapDataHandler {
     /// </summary>
     /// <returns><c>true</c> if unity should draw wireframe just for top layer; otherwise, <c>false</c>.</returns>
     public bool EnableDrawJustTopWireframe() {
-        bool enableDrawJustTopWireframe = true;
-        enableDrawJustTopWireframe = _androidObj.Call<bool>("EnableDrawJustTopWireframe");
-        return enableDrawJustTopWireframe;
+        return _androidObj.Call<bool>("EnableDrawJustTopWireframe");
     }
 
     /// <summary>
@@ -509,9 +491,7 @@ public class ProxyUnityToEclipse : IMapDataHandler {
     /// </summary>
     /// <returns><c>true</c> if unity should draw gizmos in editor; otherwise, <c>false</c>.</returns>
     public bool EnableTesterMode() {
-        bool enableTesterMode = true;
-        enableTesterMode = _androidObj.Call<bool>("EnableTesterMode");
-        return enableTesterMode;
+        return _androidObj.Call<bool>("EnableTesterMode");
     }
 
     /// <summary>
@@ -536,9 +516,7 @@ public class ProxyUnityToEclipse : IMapDataHandler {
     /// </summary>
     /// <returns>The coefficient (distance between the camera and selected destination).</returns>
     public float GetSelectionDestinationZoomCoef() {
-        float result = 1.0f;
-        result = _androidObj.Call<float>("GetSelectionDestinationZoomCoef");
-        return result;
+        return _androidObj.Call<float>("GetSelectionDestinationZoomCoef");
     }
 
     /// <summary>
@@ -546,9 +524,7 @@ public class ProxyUnityToEclipse : IMapDataHandler {
     /// </summary>
     /// <returns>The coefficient (distance between the camera and path).</returns>
     public float GetSelectionPathZoomCoef() {
-        float result = 1.0f;
-        result = _androidObj.Call<float>("GetSelectionPathZoomCoef");
-        return result;
+        return _androidObj.Call<float>("GetSelectionPathZoomCoef");
     }
 
     /// <summary>
@@ -557,8 +533,6 @@ public class ProxyUnityToEclipse : IMapDataHandler {
     /// Default = true;
     /// </summary>
     public bool EnableClickOnLogo() {
-        bool enableClickOnLogo = true;
-        enableClickOnLogo = _androidObj.Call<bool>("EnableClickOnLogo");
-        return enableClickOnLogo;
+        return _androidObj.Call<bool>("EnableClickOnLogo");
     }
 }

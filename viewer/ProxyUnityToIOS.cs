@@ -199,11 +199,7 @@ public class ProxyUnityToIOS : IMapDataHandler {
     /// </summary>
     /// <returns>The itinerary json.</returns>
     public string GetItineraryJson() {
-        string jsonItinerary = string.Empty;
-
-        jsonItinerary = _iosGetJsonItineray();
-
-        return jsonItinerary;
+        return _iosGetJsonItineray();
     }
 
     /// <summary>
@@ -212,20 +208,14 @@ public class ProxyUnityToIOS : IMapDataHandler {
     /// <returns>The destination photo (as byte[]).</returns>
     /// <param name="id">Destination Id.</param>
     public byte[] GetDestinationPhoto(int id) {
-        byte[] photo = new byte[0];
-
         // An array cannot be a P/Invoke return value, so the native side hands a pointer and a size.
         int size = 0;
         IntPtr result = _iosGetDestinationPhoto(id, ref size);
-        photo = CopyNativeBytes(result, size);
-
-        return photo;
+        return CopyNativeBytes(result, size);
     }
 
     public byte[] GetDestinationMapLogo(int id, int langId) {
-        var logo = new byte[0];
-
-        return logo;
+        return new byte[0];
     }
 
     /// <summary>
@@ -234,13 +224,9 @@ public class ProxyUnityToIOS : IMapDataHandler {
     /// <returns>Picture.</returns>
     /// <param name="id">Topic Id.</param>
     public byte[] GetTopicLogo(int id, int langId) {
-        byte[] logo = new byte[0];
-
         int size = 0;
         IntPtr result = _iosGetTopicLogo(id, langId, ref size);
-        logo = CopyNativeBytes(result, size);
-
-        return logo;
+        return CopyNativeBytes(result, size);
     }
 
     /// <summary>
@@ -261,9 +247,7 @@ public class ProxyUnityToIOS : IMapDataHandler {
     /// <returns>The floor texture.</returns>
     /// <param name="id">Identifier.</param>
     public byte[] GetFloorTexture(string id) {
-        byte[] texture = new byte[0];
-
-        return texture;
+        return new byte[0];
     }
 
     /// <summary>
@@ -273,9 +257,7 @@ public class ProxyUnityToIOS : IMapDataHandler {
     /// <returns>The floor path saved on iOs.</returns>
     /// <param name="id">Identifier.</param>
     public string GetFloorPath(string id) {
-        string jsonPath = string.Empty;
-
-        return jsonPath;
+        return string.Empty;
     }
 
     /// <summary>
@@ -462,8 +444,7 @@ public class ProxyUnityToIOS : IMapDataHandler {
     /// </summary>
     /// <returns>a base64 string texture from iOS DataCore.</returns>
     public string GetShopInfoButtonTexture() {
-        string texture = string.Empty;
-        return texture;
+        return string.Empty;
     }
 
     public Dictionary<int, NodePoint> GetNodePoints() {
@@ -488,8 +469,7 @@ public class ProxyUnityToIOS : IMapDataHandler {
     /// </summary>
     /// <returns>The floor texture maximum size.</returns>
     public long GetFloorTextureSizeMax() {
-        long floorTextureSizeMax = 0;
-		return floorTextureSizeMax;
+        return 0;
     }
 
     /// <summary>
@@ -497,8 +477,7 @@ public class ProxyUnityToIOS : IMapDataHandler {
     /// </summary>
     /// <returns><c>true</c> if unity should draw wireframe; otherwise, <c>false</c>.</returns>
     public bool EnableDrawWireframe() {
-        bool enableDrawWireframe = true;
-        return enableDrawWireframe;
+        return true;
     }
 
     /// <summary>
@@ -506,8 +485,7 @@ public class ProxyUnityToIOS : IMapDataHandler {
     /// </summary>
     /// <returns><c>true</c> if unity should draw wireframe just for top layer; otherwise, <c>false</c>.</returns>
     public bool EnableDrawJustTopWireframe() {
-        bool enableDrawJustTopWireframe = true;
-        return enableDrawJustTopWireframe;
+        return true;
     }
 
     /// <summary>
@@ -515,8 +493,7 @@ public class ProxyUnityToIOS : IMapDataHandler {
     /// </summary>
     /// <returns><c>true</c> if unity should draw gizmos in editor; otherwise, <c>false</c>.</returns>
     public bool EnableTesterMode() {
-        bool enableTesterMode = true;
-        return enableTesterMode;
+        return true;
     }
 
     /// <summary>
@@ -524,8 +501,7 @@ public class ProxyUnityToIOS : IMapDataHandler {
     /// </summary>
     /// <returns>a texture of the default logo.</returns>
     public byte[] GetDefaultLogo() {
-        byte[] texture = null;
-        return texture;
+        return null;
     }
 
     /// <summary>
@@ -533,8 +509,7 @@ public class ProxyUnityToIOS : IMapDataHandler {
     /// </summary>
     /// <returns>The coefficient (distance between the camera and selected destination).</returns>
     public float GetSelectionDestinationZoomCoef() {
-        float result = 1.0f;
-        return result;
+        return 1.0f;
     }
 
     /// <summary>
@@ -542,8 +517,7 @@ public class ProxyUnityToIOS : IMapDataHandler {
     /// </summary>
     /// <returns>The coefficient (distance between the camera and path).</returns>
     public float GetSelectionPathZoomCoef() {
-        float result = 1.0f;
-        return result;
+        return 1.0f;
     }
 
     /// <summary>
@@ -552,7 +526,6 @@ public class ProxyUnityToIOS : IMapDataHandler {
     /// Default = true;
     /// </summary>
     public bool EnableClickOnLogo() {
-        bool enableClickOnLogo = true;
-        return enableClickOnLogo;
+        return true;
     }
 }

@@ -14,8 +14,7 @@ public class ProxyUnityToJavascript : MonoBehaviour, IMapDataHandler {
 
     public MapDataJsonLight BuildMap() {
         // An empty map object, with no building, floors or categories filled in.
-        MapDataJsonLight json = new MapDataJsonLight();
-        return json;
+        return new MapDataJsonLight();
     }
 
     /// <summary>
@@ -23,8 +22,7 @@ public class ProxyUnityToJavascript : MonoBehaviour, IMapDataHandler {
     /// </summary>
     /// <returns>The itinerary json.</returns>
     public string GetItineraryJson() {
-        string jsonItinerary = string.Empty;
-        return jsonItinerary;
+        return string.Empty;
     }
 
     /// <summary>
@@ -35,23 +33,19 @@ public class ProxyUnityToJavascript : MonoBehaviour, IMapDataHandler {
     public byte[] GetDestinationPhoto(int id) {
         // Returns null rather than an empty array. The other byte getters in this class do the
         // same.
-        byte[] photo = null;
-        return photo;
+        return null;
     }
 
     public byte[] GetDestinationMapLogo(int id, int langId) {
-        byte[] logo = null;
-        return logo;
+        return null;
     }
 
     public byte[] GetDestinationInterfaceLogo(int id, int langId) {
-        byte[] logo = null;
-        return logo;
+        return null;
     }
 
     public byte[] GetTopicLogo(int id, int langId) {
-        byte[] logo = null;
-        return logo;
+        return null;
     }
 
     /// <summary>
@@ -60,8 +54,7 @@ public class ProxyUnityToJavascript : MonoBehaviour, IMapDataHandler {
     /// <returns>The floor texture.</returns>
     /// <param name="id">Identifier.</param>
     public byte[] GetFloorTexture(string id) {
-        byte[] texture = null;
-        return texture;
+        return null;
     }
 
     /// <summary>
@@ -209,8 +202,7 @@ public class ProxyUnityToJavascript : MonoBehaviour, IMapDataHandler {
     }
 
     public byte[] GetShopInfoButtonTextureRaw() {
-        byte[] texture = null;
-        return texture;
+        return null;
     }
 
     private void DebugLog(string msg) {

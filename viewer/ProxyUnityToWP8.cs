@@ -98,47 +98,38 @@ public class ProxyUnityToWP8 : IMapDataHandler
 
     public byte[] GetDestinationPhoto(int id)
     {
-        byte[] image = null;
-        return image;
+        return null;
     }
 
     public byte[] GetDestinationMapLogo(int id, int langId)
     {
-        byte[] logo = null;
-        return logo;
+        return null;
     }
 
     public byte[] GetTopicLogo(int id, int langId)
     {
-        byte[] logo = null;
-        return logo;
+        return null;
     }
 
     public byte[] GetFloorTexture(string id)
     {
-        byte[] floorTexture = null;
-        return floorTexture;
+        return null;
     }
 
     public string GetFloorPath(string id)
     {
-        string path = string.Empty;
-
         // For id "F1" this gives "Assets/MapData/Floors/F1/Texture.png".
-        path = string.Format("Assets/MapData/Floors/{0}/Texture.png", id);
-        return path;
+        return string.Format("Assets/MapData/Floors/{0}/Texture.png", id);
     }
 
     public Dictionary<int, NodePoint> GetNodePoints()
     {
-        Dictionary<int, NodePoint> pathGraph = new Dictionary<int, NodePoint>();
-        return pathGraph;
+        return new Dictionary<int, NodePoint>();
     }
 
     public Dictionary<int, VDMapUtils.Map.Path> GetPathEdges()
     {
-        Dictionary<int, VDMapUtils.Map.Path> pathGraph = new Dictionary<int, VDMapUtils.Map.Path>();
-        return pathGraph;
+        return new Dictionary<int, VDMapUtils.Map.Path>();
     }
 
     public Vector3 GetInitialCameraOrientation()
@@ -210,20 +201,17 @@ public class ProxyUnityToWP8 : IMapDataHandler
 
     public bool EnableDrawWireframe()
     {
-        bool result = false;
-        return result;
+        return false;
     }
 
     public bool EnableDrawJustTopWireframe()
     {
-        bool result = false;
-        return result;
+        return false;
     }
 
     public bool EnableTesterMode()
     {
-        bool result = true;
-        return result;
+        return true;
     }
 
     public byte[] GetDefaultLogo()
@@ -233,19 +221,16 @@ public class ProxyUnityToWP8 : IMapDataHandler
 
     public float GetSelectionDestinationZoomCoef()
     {
-        float result = 1;
-        return result;
+        return 1;
     }
 
     public float GetSelectionPathZoomCoef()
     {
-        float result = 1;
-        return result;
+        return 1;
     }
 
     public bool EnableClickOnLogo()
     {
-        bool result = true;
-        return result;
+        return true;
     }
 }

@@ -95,7 +95,6 @@ public class ShapeCreator {
         // 0, z 0, and null throws.
         int i = 0;
         float shapeSmallestX = 0, shapeBiggestX = 0, shapeSmallestZ = 0, shapeBiggestZ = 0;
-        Vector3 center = Vector3.zero;
 
         foreach (Vector2 vertice in vertices)
         {
@@ -115,9 +114,7 @@ public class ShapeCreator {
             }
             i++;
         }
-        center = new Vector3(shapeSmallestX + (shapeBiggestX - shapeSmallestX) / 2f, positionY + (extrudeHeight / 2), shapeSmallestZ + (shapeBiggestZ - shapeSmallestZ) / 2f);
-
-        return center;
+        return new Vector3(shapeSmallestX + (shapeBiggestX - shapeSmallestX) / 2f, positionY + (extrudeHeight / 2), shapeSmallestZ + (shapeBiggestZ - shapeSmallestZ) / 2f);
     }
 
     /// <summary>

@@ -54,9 +54,7 @@ public class ViewerInputHandler : MonoBehaviour
 	
 	private void Start ()
 	{
-		// Overwritten on the next line, so only the proxy's answer counts.
-		bool isLogoClickable = true;//local testing to have logo clickable
-		isLogoClickable = ProxyUnityToEclipse.Instance.EnableClickOnLogo();
+		bool isLogoClickable = ProxyUnityToEclipse.Instance.EnableClickOnLogo();
 		
         this._building = this.GetComponent<Building>();
         if (this._building == null)

@@ -209,15 +209,14 @@ namespace VDUtils
                         // always 0. The first sentence is therefore always the forward sentence. A
                         // one-node path fails here because nextNode is null.
                         distance = nextNode.DistanceToStart - currentNode.DistanceToStart;
-                        var vector = new Vector2(nextNode.Position.x - currentNode.Position.x, nextNode.Position.z - currentNode.Position.z);
-                        var vector1 = vector;
+                        var vector1 = new Vector2(nextNode.Position.x - currentNode.Position.x, nextNode.Position.z - currentNode.Position.z);
                         vector1.Normalize();
 
                         var vectorDestino = pathList[1].Position - pathList[0].Position;
                         var vector2 = new Vector2(vectorDestino.x, vectorDestino.z);
                         vector2.Normalize();
 
-                        var deltaAngle = (float)Mathf.Atan2(vector1.y, vector1.x) - (float)Mathf.Atan2(vector2.y, vector2.x);
+                        var deltaAngle = Mathf.Atan2(vector1.y, vector1.x) - Mathf.Atan2(vector2.y, vector2.x);
 
                         yawAngle = Convert.ToInt32(deltaAngle * Mathf.Rad2Deg);
                     }
@@ -230,7 +229,7 @@ namespace VDUtils
                         var vector1 = new Vector2(currentNode.Position.x - previousNode.Position.x, currentNode.Position.z - previousNode.Position.z);
                         var vector2 = new Vector2(nextNode.Position.x - currentNode.Position.x, nextNode.Position.z - currentNode.Position.z);
 
-                        var deltaAngle = (float)Mathf.Atan2(vector2.y, vector2.x) - (float)Mathf.Atan2(vector1.y, vector1.x);
+                        var deltaAngle = Mathf.Atan2(vector2.y, vector2.x) - Mathf.Atan2(vector1.y, vector1.x);
 
                         yawAngle = Convert.ToInt32(deltaAngle * Mathf.Rad2Deg);
                         distance = nextNode.DistanceToStart - currentNode.DistanceToStart;
