@@ -268,11 +268,11 @@ public class Building : MonoBehaviour
 			// Configurate it visibily according to the numbers of visible floors
 			if (ids.Length > 1)
 			{
-				FloorScripts[floorId].SetVisibility(0.5f);
+				FloorScripts[floorId].SetVisibility(Floor._VISIBILITY_TRANSPARENT);
 			}
 			else
 			{
-				FloorScripts[floorId].SetVisibility(1f);
+				FloorScripts[floorId].SetVisibility(Floor._VISIBILITY_OPAQUE);
 			}
 		}
 
@@ -390,7 +390,7 @@ public class Building : MonoBehaviour
 			}
 
 			//Instantiate
-			newFloor = (Transform)Instantiate(FloorPrefab, new Vector3(0f, 0f, 0f), Quaternion.identity);
+			newFloor = (Transform)Instantiate(FloorPrefab, Vector3.zero, Quaternion.identity);
 			newFloor.parent = transform;
 
 			Floors.Add(id, newFloor);

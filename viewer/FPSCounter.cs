@@ -42,7 +42,7 @@ public class FPSCounter : MonoBehaviour
             Rect rect = new Rect(0, h / 2, w, sizeFont);
             style.alignment = TextAnchor.UpperLeft;
             style.fontSize = (int)sizeFont;
-            style.normal.textColor = new Color(0.0f, 1.0f, 0.0f, 1.0f);
+            style.normal.textColor = Color.green;
 
             string text = string.Format("{0:0.0} ms ({1:0.} fps) | Screen Resolution: {2}x{3}", _msec, FPS, VDCamera.Resolution.x, VDCamera.Resolution.y);
             GUI.Label(rect, text, style);

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using VDMapUtils.Map;
+using VDConstants;
 
 /// <summary>
 /// Shows one floor of a building: builds its rooms as blocks, loads its floor image and highlights
@@ -17,7 +18,7 @@ public class Floor : MonoBehaviour
     /// 4194304 bytes is 4 MB (4 * 1024 * 1024), used when the host app cannot give a limit.
     /// </summary>
     public const long _TEXTURE_SIZE_MAX_DEFAULT = 4194304L;
-    public long _TEXTURE_SIZE_MAX = 4194304L;
+    public long _TEXTURE_SIZE_MAX = _TEXTURE_SIZE_MAX_DEFAULT;
     public string Id;
     /// <summary>
     /// Maps a shape id to its slot in Blocks and BlocksScript; filled by BuildBlocks.
@@ -104,12 +105,12 @@ public class Floor : MonoBehaviour
 
         DateTime time = DateTime.Now;
         // * The shape center must be recalculated (otherwise the center is to high)
-        Vector3 floorPosition = ShapeCreator.GetShapeCenter(v, FloorDetails.Position.y, 5f);
+        Vector3 floorPosition = ShapeCreator.GetShapeCenter(v, FloorDetails.Position.y, Constants.FloorHeight);
         Logger.LogTime("Floor::ShapeCreator.GetShapeCenter", time);
         FloorPositionRectified = floorPosition;
         this.transform.localPosition = floorPosition;
         // The negative x and z scale mirrors the floor on both axes.
-        this.transform.localScale = new Vector3(_width * -1, 5f, _height * -1);
+        this.transform.localScale = new Vector3(_width * -1, Constants.FloorHeight, _height * -1);
 
         // A cube sized by the larger side, grown by half, so a 40 by 20 floor gives view bounds 60
         // units wide on each axis.

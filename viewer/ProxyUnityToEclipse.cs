@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using VDMapUtils;
 using VDMapUtils.Map;
+using VDConstants;
 
 /// <summary>
 /// Android side of the map data bridge. Every call forwards to the Java object fetched in BuildMap,
@@ -226,7 +227,7 @@ public class ProxyUnityToEclipse : IMapDataHandler {
     private void SetCodeRevision() {
         object[] args = new object[1];
         // Revision string reported to the native side. The iOS proxy sends the same value.
-        args[0] = "725";
+        args[0] = Constants.CodeRevision;
         _androidObj.Call("SetUnityCodeVersion", args);
     }
 

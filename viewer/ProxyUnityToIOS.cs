@@ -4,6 +4,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using VDMapUtils;
 using VDMapUtils.Map;
+using VDConstants;
 
 /// <summary>
 /// Proxy unity to iOs.
@@ -191,7 +192,7 @@ public class ProxyUnityToIOS : IMapDataHandler {
     }
 
     private void SetCodeRevision() {
-        _iosSetCodeRevision("725");
+        _iosSetCodeRevision(Constants.CodeRevision);
     }
 
     /// <summary>

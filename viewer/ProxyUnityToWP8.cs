@@ -195,8 +195,7 @@ public class ProxyUnityToWP8 : IMapDataHandler
     }
     public long GetFloorTextureSizeMax()
     {
-        // 4194304 bytes is 4 MiB (4 * 1024 * 1024).
-        return 4194304L;
+        return Floor._TEXTURE_SIZE_MAX_DEFAULT;
     }
 
     public bool EnableDrawWireframe()

@@ -1,4 +1,5 @@
 using UnityEngine;
+using VDConstants;
 
 /// <summary>
 /// Slide-in tester panel with toggles for the renderer options; drawn only in tester mode.
@@ -55,8 +56,8 @@ public class UiOptionsPanel : MonoBehaviour
     {
         _panelState = PanelState.Close;
         // Layout is scaled from a 480x854 reference screen; on 960x1708 both ratios are 2.
-        _screenWidthRatio = ((float)Screen.width / 480.0f);
-        _screenHeightRatio = ((float)Screen.height / 854.0f);
+        _screenWidthRatio = ((float)Screen.width / Constants.ScreenWidthBase);
+        _screenHeightRatio = ((float)Screen.height / Constants.ScreenHeightBase);
         _TOOGLE_HEIGHT = 20 * _screenHeightRatio;
         // Toggles are square: width equals the scaled height.
         _TOOGLE_WIDTH = _TOOGLE_HEIGHT;

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using VDConstants;
 /// <summary>
 /// Drives the camera rail (the camera's parent) and the camera itself. Rail moves are queued as
 /// parallel end-position and step lists that Update consumes front first.
@@ -38,8 +39,8 @@ public class VDCamera : MonoBehaviour
     private List<float> _cameraMoveStep = new List<float>();
     private List<Vector3> _cameraEndPositions = new List<Vector3>();
 
-    private Vector3 _predefineCameraDefaultEuler = new Vector3(45, 0, 0);
-    private Vector3 _predefineCameraTopViewEuler = new Vector3(90, 0, 0);
+    private Vector3 _predefineCameraDefaultEuler = new Vector3(Constants.CameraDefaultAngle, 0, 0);
+    private Vector3 _predefineCameraTopViewEuler = new Vector3(Constants.CameraTopViewAngle, 0, 0);
     /// <summary>
     /// Filled from the host in Start and reused by every animated Move as the rail orientation to
     /// end on.
@@ -585,7 +586,7 @@ public class VDCamera : MonoBehaviour
     /// </summary>
     public void SetMatrix(string args)
     {
-        Vector3 size = new Vector3(1.0f, 1.0f, 1.0f);
+        Vector3 size = Vector3.one;
         try
         {
             string[] split = args.Split(',');
