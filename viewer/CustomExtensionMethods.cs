@@ -261,15 +261,11 @@ public static class CustomExtensionMethods
         // unchanged, so (1, 1, 1, 1) meant as 0-255 is not scaled.
         if (color.r > 1 || color.g > 1 || color.b > 1 || color.a > 1)
         {
-            float r = 0;
-            float g = 0;
-            float b = 0;
-            float a = 0;
-            const float DITIVIDE_TO_NORMALIZE_ZERO_ONE = 1f / 255f;
-            r = color.r * DITIVIDE_TO_NORMALIZE_ZERO_ONE;
-            g = color.g * DITIVIDE_TO_NORMALIZE_ZERO_ONE;
-            b = color.b * DITIVIDE_TO_NORMALIZE_ZERO_ONE;
-            a = color.a * DITIVIDE_TO_NORMALIZE_ZERO_ONE;
+            const float DIVIDE_TO_NORMALIZE_ZERO_ONE = 1f / 255f;
+            float r = color.r * DIVIDE_TO_NORMALIZE_ZERO_ONE;
+            float g = color.g * DIVIDE_TO_NORMALIZE_ZERO_ONE;
+            float b = color.b * DIVIDE_TO_NORMALIZE_ZERO_ONE;
+            float a = color.a * DIVIDE_TO_NORMALIZE_ZERO_ONE;
             color = new Color(r, g, b, a);
         }
         return color;

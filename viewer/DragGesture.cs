@@ -132,12 +132,10 @@ public class DragGesture : FingerGesture
 		{
 			if ( addIniertia )
 			{
-				Vector3 direction = Vector3.zero;
-				
 				// Ratio clamped to 0..1.5: a 60 unit step gives 2, clamped to 1.5.
 				dragCoefalpha = Mathf.Clamp( Vector3.Distance( Pos[0], Pos[1] ) / _DRAG_DISTANCE_COEF, 0, _DRAG_DISTANCE_CLAMP_MAX );
 
-				direction = ( Pos[1] - Pos[0] ).normalized;
+				Vector3 direction = ( Pos[1] - Pos[0] ).normalized;
 				
 				// Only Pos[1] is rewritten, so the direction stays the same and only the length
 				// changes.

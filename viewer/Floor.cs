@@ -315,9 +315,8 @@ public class Floor : MonoBehaviour
     /// </summary>
     public IEnumerator LoadTexure()
     {
-        var time = DateTime.Now;
         var textureRaw = ProxyUnityToEclipse.Instance.GetFloorTexture(FloorDetails.TextResource.Name);
-        time = DateTime.Now;
+        var time = DateTime.Now;
         _texture = new Texture2D(4, 4);
 
         // The limit compares the encoded file size in bytes, not the decoded pixel size.

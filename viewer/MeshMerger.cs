@@ -14,7 +14,7 @@ public class MeshMerger : MonoBehaviour
     /// </summary>
     public void CombineBlockMeshes(Dictionary<int, GameObject> childs)
     {
-        MeshFilter meshFilter = new MeshFilter();
+        MeshFilter meshFilter;
 
         List<CombineInstance> combineList = new List<CombineInstance>();
 
