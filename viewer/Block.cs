@@ -271,9 +271,9 @@ public class Block : MonoBehaviour
                         // Rough text width of 1.5 units per character. Example: 20 characters give
                         // 30, and on a 15 wide block the font size is halved.
                         actualLength = text3DScript.Name.Length * 1.5f;
-                        MeshFilter mesh = transform.GetComponent<MeshFilter>();
-                        if (mesh != null) { 
-                            Bounds meshSize = mesh.renderer.bounds;
+                        MeshFilter meshFilter = transform.GetComponent<MeshFilter>();
+                        if (meshFilter != null) { 
+                            Bounds meshSize = meshFilter.renderer.bounds;
                             float meshActualSize = Mathf.Max(meshSize.size.x, meshSize.size.z);
                             if (actualLength > meshActualSize) {
                                 textMesh.fontSize = (int)(textMesh.fontSize / (actualLength / meshActualSize));

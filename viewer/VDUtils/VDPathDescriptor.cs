@@ -266,7 +266,7 @@ namespace VDUtils
                         if (currentNode.Floor != previousNode.Floor || isChangeFloor)
                         {
                             int languageIndexInt = -1;
-                            int languageIndexDeff = 0;
+                            int tablePosition = 0;
 
                             // This gives the position of the current language among the string
                             // tables. That position is then used as the floor translation index,
@@ -275,10 +275,10 @@ namespace VDUtils
                             {
                                 if (item.Key == languageIndex)
                                 {
-                                    languageIndexInt = languageIndexDeff;
+                                    languageIndexInt = tablePosition;
                                     break;
                                 }
-                                languageIndexDeff++;
+                                tablePosition++;
                             }
 
                             var floorName = string.Empty;
